@@ -1,0 +1,31 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Data;
+using Microsoft.ApplicationBlocks.Data;
+using System.Data.SqlClient;
+using Base;
+using DevExpress.Web;
+using DevExpress.Web.Data;
+public partial class Masters_LevelName_Remote : Base.BasePage
+{
+    cls_Common objcommon = new cls_Common();
+    protected override void Page_Load(object sender, EventArgs e)
+    {
+        base.Page_Load(sender, e);
+
+        int Level_Id = Convert.ToInt16(Request.QueryString["Level_Id"].ToString());
+        DataSet ds = new DataSet();
+        ds = objcommon.GetOrgLevel_FromLevelID(Level_Id);
+        string LevelName = ds.Tables[0].Rows[0]["levelName"].ToString();
+        Response.Clear();
+        Response.Write(LevelName);
+        Response.End();
+        
+    }
+}
