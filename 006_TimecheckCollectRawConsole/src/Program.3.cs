@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using CMITech.UMXClient;
-using CmiUMX;
 using Npgsql;
 using MySql.Data.MySqlClient;
 namespace TimecheckCollectRawConsole

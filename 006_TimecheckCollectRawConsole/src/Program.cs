@@ -1,5 +1,8 @@
 using System;
+using System.Configuration;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using CMITech.UMXClient;
 using System.Data;
@@ -12,6 +15,41 @@ namespace TimecheckCollectRawConsole
 {
     partial class Program
     {
+        CultureInfo Culture = new CultureInfo(ConfigurationManager.AppSettings["Culture"]);
+        DataTable gdtShift = new DataTable();
+        DataTable gdtShiftSettings = new DataTable();
+        string gstrCompanyId = string.Empty;
+        string gstrDataOutFile = string.Empty;
+
+        static void Main(string[] args)
+        {
+            Program objProgram = new Program();
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = objProgram.Culture;
+                objProgram.gdtShift = objProgram.objDatafunction.GettingDatasetWithoutParameter("Proc_TA_GetShiftDetailsForService");
+                objProgram.gdtShiftSettings = objProgram.objDatafunction.GettingDatasetWithoutParameter("Proc_TA_GetShiftSettingsForService");
+
+                DataTable objTerminalDataTypes = objProgram.objDatafunction.ExecuteQuery("select TerminalDataType_Id, FileType, BrandName from TA_Tbl_TerminalDataType", "TA_Tbl_TerminalDataType");
+                foreach (DataRow dr in objTerminalDataTypes.Rows)
+                {
+                    string strFileType = Convert.ToString(dr["FileType"]);
+                    if (strFileType == "Fixed Length" || strFileType == "Delimiter")
+                        objProgram.CollectTextFileRawData(Convert.ToInt32(dr["TerminalDataType_Id"]), strFileType, Convert.ToString(dr["BrandName"]));
+                    else if (strFileType == "MDB")
+                        objProgram.CollectMDBRawData(Convert.ToInt32(dr["TerminalDataType_Id"]), strFileType, Convert.ToString(dr["BrandName"]));
+                }
+
+                objProgram.getIrisDeviceLogs(0);
+                objProgram.ClockDetails();
+                objProgram.ManualTimeEntry();
+            }
+            catch (Exception ex)
+            {
+                objProgram.WriteErrorToEventLog("CollectRawData", "Main ; Error : " + ex.ToString());
+            }
+        }
+
         #region Function to Insert Data into Database
         /// <summary>
         /// This function gets Raw data from Clockdetail table and insert into
@@ -31,7 +69,7 @@ namespace TimecheckCollectRawConsole
 
             try
             {
-                objResult = objDatafunction.ExecuteQuery("Proc_TA_GettingNonProcessedRawDataRecords", "TA_Tbl_Clk_RawData");
+                objResult = objDatafunction.ExecuteQuery("CALL Proc_TA_GettingNonProcessedRawDataRecords()", "TA_Tbl_Clk_RawData");
 
                 foreach (DataRow dr in objResult.Rows)
                 {
@@ -211,7 +249,7 @@ namespace TimecheckCollectRawConsole
                                                 string strQry = "";
                                                 DataTable dtableResult = new DataTable();
 
-                                                strQry = "Proc_TA_GetShiftUsingID @ShiftID=" + gintShiftId;
+                                                strQry = "CALL Proc_TA_GetShiftUsingID(" + gintShiftId + ")";
                                                 dtableResult = objDatafunction.ExecuteQuery(strQry, "Shift_Name");
 
                                                 if (dtableResult.Rows.Count > 0)

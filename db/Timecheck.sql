@@ -1,0 +1,274 @@
+-- Timecheck database for MariaDB: the tables and the stored procedures that
+-- TimecheckCollectRawConsole and the web pages call. Loadable again and again
+-- on an existing database: tables are created if missing, functions and
+-- procedures are dropped and created anew.
+-- Dates and times reach the procedures as text written with the program's
+-- culture (en-US); the raw punch tables keep them as received, and the
+-- procedures that compare them parse them with fn_TA_Date and fn_TA_Time.
+
+-- ---------------------------------------------------------------- tables
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_OrganisationLevel (
+    Id INT NOT NULL PRIMARY KEY,
+    ParentId INT NOT NULL DEFAULT 0,        -- 0: this level is a company
+    LevelName VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_Employee (
+    Employee_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Employee_Code VARCHAR(50) NOT NULL,
+    Employee_Name VARCHAR(100) NOT NULL,
+    SwipeCardNo VARCHAR(50) NOT NULL,
+    Level_Id INT NOT NULL,
+    IsAutoShift VARCHAR(3) NOT NULL DEFAULT 'NO'
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_Terminal (
+    Terminal_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Terminal_ReaderID VARCHAR(50) NOT NULL,
+    Terminal_Description VARCHAR(100) NULL,  -- an iris reader's network address
+    Terminal_Status TINYINT(1) NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_TerminalDataType (
+    TerminalDataType_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    FileType VARCHAR(20) NOT NULL,          -- "Fixed Length", "Delimiter", "MDB"
+    BrandName VARCHAR(50) NULL,
+    File_SourcePath VARCHAR(500) NULL,
+    File_BackupPath VARCHAR(500) NULL,
+    File_BackupType VARCHAR(2) NULL,        -- "MF", "SF"
+    FixedLength_ReaderNoFrom VARCHAR(5) NULL,
+    FixedLength_ReaderNoTo VARCHAR(5) NULL,
+    FixedLength_CardNoFrom VARCHAR(5) NULL,
+    FixedLength_CardNoTo VARCHAR(5) NULL,
+    FixedLength_DateTimeBit TINYINT(1) NULL,
+    FixedLength_DateTimeFrom VARCHAR(5) NULL,
+    FixedLength_DateTimeTo VARCHAR(5) NULL,
+    FixedLength_DateFrom VARCHAR(5) NULL,
+    FixedLength_DateTo VARCHAR(5) NULL,
+    FixedLength_TimeFrom VARCHAR(5) NULL,
+    FixedLength_TimeTo VARCHAR(5) NULL,
+    FixedLength_TypeFrom VARCHAR(5) NULL,
+    FixedLength_TypeTo VARCHAR(5) NULL,
+    FixedLength_TransactionIdentifierFrom VARCHAR(5) NULL,
+    FixedLength_TransactionIdentifierTo VARCHAR(5) NULL,
+    Delimiter_NoOfFields VARCHAR(5) NULL,
+    Delimiter_Delimiter VARCHAR(5) NULL,
+    Delimiter_StringEnclosedBy VARCHAR(5) NULL,
+    Delimiter_ReaderNo VARCHAR(10) NULL,    -- "Field3": the 6th character is the field number
+    Delimiter_CardNo VARCHAR(10) NULL,
+    Delimiter_DateTimeBit TINYINT(1) NULL,
+    Delimiter_DateTime VARCHAR(10) NULL,
+    Delimiter_Date VARCHAR(10) NULL,
+    Delimiter_Time VARCHAR(10) NULL,
+    Delimiter_Type VARCHAR(10) NULL,
+    Delimiter_TransactionIdentifier VARCHAR(10) NULL,
+    DateTimeFormat VARCHAR(30) NULL,
+    DateFormat VARCHAR(30) NULL,
+    TimeFormat VARCHAR(30) NULL,
+    TransactionIdentifierBit TINYINT(1) NULL,
+    TransactionIdentifierValue VARCHAR(20) NULL,
+    ConnectionString VARCHAR(1000) NULL,    -- with ';' as is, else Base64
+    TableName VARCHAR(100) NULL,
+    MDB_ReaderNo VARCHAR(100) NULL,         -- MDB_* and RDBMS_MDB_Flag: column names of the device query
+    MDB_CardNo VARCHAR(100) NULL,
+    MDB_DateTimeBit TINYINT(1) NULL,
+    MDB_DateTime VARCHAR(100) NULL,
+    MDB_Date VARCHAR(100) NULL,
+    MDB_Time VARCHAR(100) NULL,
+    MDB_Type VARCHAR(100) NULL,
+    MDB_TransactionIdentifier VARCHAR(100) NULL,
+    RDBMS_MDB_Flag VARCHAR(100) NULL,
+    RDBMS_DateTimeBit TINYINT(1) NULL,
+    IsEncrypted TINYINT(1) NULL,
+    strSQL VARCHAR(2000) NULL,
+    strSQLUpdate VARCHAR(2000) NULL
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_Shift (
+    Shift_Id INT NOT NULL PRIMARY KEY,
+    Shift_Name VARCHAR(50) NOT NULL,
+    Shift_StartTime VARCHAR(20) NULL,       -- times stored like "07:00:00"
+    Shift_EndTime VARCHAR(20) NULL,
+    Shift_FirstHalf_EndTime VARCHAR(20) NULL,
+    Shift_SecondHalf_StartTime VARCHAR(20) NULL,
+    Shift_BreakStartTime2 VARCHAR(20) NULL,
+    Shift_BreakEndTime2 VARCHAR(20) NULL,
+    Shift_GraceInTime VARCHAR(20) NULL,
+    Shift_GraceOutTime VARCHAR(20) NULL,
+    `24HrsShift` TINYINT(1) NULL,
+    ShiftType TINYINT(1) NOT NULL DEFAULT 0, -- 0: flexible, 1: fixed
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_ShiftSettings (
+    CompanyId INT NOT NULL PRIMARY KEY,     -- -1: the default row
+    MaxHoursBeforeShift VARCHAR(20) NOT NULL,
+    WeeklyOffStartHours VARCHAR(20) NOT NULL,
+    MaxHoursBeforeShift_24HrsShift VARCHAR(20) NOT NULL DEFAULT '',
+    WeeklyOffStartHours_24HrsShift VARCHAR(20) NOT NULL DEFAULT '',
+    IgnoreDuplicatePunch TINYINT(1) NOT NULL DEFAULT 0,
+    PunchInterval VARCHAR(20) NOT NULL DEFAULT '0'
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_ShiftAllocation (
+    SwipeCardNo VARCHAR(50) NOT NULL,
+    Shift_Date DATE NOT NULL,
+    Shift_Id INT NOT NULL,                  -- -1: weekly off
+    PRIMARY KEY (SwipeCardNo, Shift_Date)
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_Clk_RawData (
+    Clk_Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Clk_CardId VARCHAR(50) NULL,
+    Clk_DeviceId VARCHAR(50) NULL,
+    Clk_Date VARCHAR(50) NULL,              -- as received
+    Clk_Time VARCHAR(50) NULL,
+    Clk_Type VARCHAR(20) NULL,              -- the device's punch code
+    Clk_Flag INT NOT NULL DEFAULT 0,
+    Clk_Process INT NOT NULL DEFAULT 0,
+    ReasonId INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_ManualTimeEntry (
+    ManualTimeEntry_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Emp_Id VARCHAR(50) NULL,
+    SwipeCardNo VARCHAR(50) NOT NULL,
+    ManualTimeEntry_InDate VARCHAR(50) NULL,
+    ManualTimeEntry_InTime VARCHAR(50) NULL,
+    ManualTimeEntry_InPunchType VARCHAR(50) NULL,
+    ManualTimeEntry_InReaderID INT NULL,    -- terminal id
+    ManualTimeEntry_OutDate VARCHAR(50) NULL,
+    ManualTimeEntry_OutTime VARCHAR(50) NULL,
+    ManualTimeEntry_OutPunchType VARCHAR(50) NULL,
+    ManualTimeEntry_OutReaderID INT NULL,
+    ManualTimeEntry_Reason VARCHAR(500) NULL,
+    Clock_Address VARCHAR(500) NULL,
+    Latitude_value VARCHAR(50) NULL,
+    Longitude_value VARCHAR(50) NULL,
+    Clk_Flag INT NOT NULL DEFAULT 0,
+    Clk_Process INT NOT NULL DEFAULT 0,
+    ReasonId INT NULL
+);
+
+-- ---------------------------------------------------------------- functions
+
+DELIMITER $$
+
+DROP FUNCTION IF EXISTS fn_TA_Date $$
+-- A date as the program writes it: "1/31/2024" (en-US short date, a time may follow),
+-- "Wednesday, January 31, 2024" (long date), "2024/01/31" or "31/Jan/2024" (text files).
+CREATE FUNCTION fn_TA_Date(strDate VARCHAR(100)) RETURNS DATE DETERMINISTIC
+BEGIN
+    DECLARE strValue VARCHAR(100) DEFAULT TRIM(strDate);
+    IF strValue IS NULL OR strValue = '' THEN
+        RETURN NULL;
+    END IF;
+    IF strValue LIKE '%,%' THEN
+        RETURN STR_TO_DATE(strValue, '%W, %M %e, %Y');
+    END IF;
+    SET strValue = REPLACE(SUBSTRING_INDEX(strValue, ' ', 1), '-', '/');
+    IF strValue REGEXP '^[0-9]{4}/' THEN
+        RETURN STR_TO_DATE(strValue, '%Y/%c/%e');
+    END IF;
+    IF strValue REGEXP '[A-Za-z]' THEN
+        RETURN STR_TO_DATE(strValue, '%e/%b/%Y');
+    END IF;
+    RETURN STR_TO_DATE(strValue, '%c/%e/%Y');
+END $$
+
+DROP FUNCTION IF EXISTS fn_TA_Time $$
+-- A time as the program writes it: "8:05:00 AM", "08:05 PM", "08:05:00" or "8:05".
+CREATE FUNCTION fn_TA_Time(strTime VARCHAR(100)) RETURNS TIME DETERMINISTIC
+BEGIN
+    DECLARE strValue VARCHAR(100) DEFAULT UPPER(TRIM(strTime));
+    IF strValue IS NULL OR strValue = '' THEN
+        RETURN NULL;
+    END IF;
+    IF strValue LIKE '%M' THEN
+        IF LENGTH(strValue) - LENGTH(REPLACE(strValue, ':', '')) = 2 THEN
+            RETURN TIME(STR_TO_DATE(strValue, '%h:%i:%s %p'));
+        END IF;
+        RETURN TIME(STR_TO_DATE(strValue, '%h:%i %p'));
+    END IF;
+    RETURN TIME(strValue);
+END $$
+
+DROP FUNCTION IF EXISTS fn_TA_DateTime $$
+-- "<short date> <time>", as the program joins them.
+CREATE FUNCTION fn_TA_DateTime(strDateTime VARCHAR(100)) RETURNS DATETIME DETERMINISTIC
+BEGIN
+    RETURN TIMESTAMP(fn_TA_Date(strDateTime), fn_TA_Time(SUBSTRING(TRIM(strDateTime), LOCATE(' ', TRIM(strDateTime)) + 1)));
+END $$
+
+-- ---------------------------------------------------------------- the console's start (Main)
+
+DROP PROCEDURE IF EXISTS Proc_TA_GetShiftDetailsForService $$
+CREATE PROCEDURE Proc_TA_GetShiftDetailsForService()
+BEGIN
+    SELECT Shift_Id, Shift_Name, Shift_StartTime, Shift_EndTime, Shift_FirstHalf_EndTime, Shift_SecondHalf_StartTime,
+           Shift_BreakStartTime2, Shift_BreakEndTime2, Shift_GraceInTime, Shift_GraceOutTime, `24HrsShift`, ShiftType
+    FROM TA_Tbl_Shift;
+END $$
+
+DROP PROCEDURE IF EXISTS Proc_TA_GetShiftSettingsForService $$
+CREATE PROCEDURE Proc_TA_GetShiftSettingsForService()
+BEGIN
+    SELECT CompanyId, MaxHoursBeforeShift, WeeklyOffStartHours, MaxHoursBeforeShift_24HrsShift,
+           WeeklyOffStartHours_24HrsShift, IgnoreDuplicatePunch, PunchInterval
+    FROM TA_Tbl_ShiftSettings;
+END $$
+
+-- #1: the raw punches not yet processed.
+DROP PROCEDURE IF EXISTS Proc_TA_GettingNonProcessedRawDataRecords $$
+CREATE PROCEDURE Proc_TA_GettingNonProcessedRawDataRecords()
+BEGIN
+    SELECT Clk_Id, Clk_CardId, Clk_DeviceId, Clk_Date, Clk_Time, Clk_Type
+    FROM TA_Tbl_Clk_RawData
+    WHERE Clk_Flag = 0
+    ORDER BY Clk_Id;
+END $$
+
+-- #41: the manual time entries not yet processed.
+DROP PROCEDURE IF EXISTS Proc_TA_GetRawDataFromManualEntry $$
+CREATE PROCEDURE Proc_TA_GetRawDataFromManualEntry()
+BEGIN
+    SELECT ManualTimeEntry_Id, Emp_Id, SwipeCardNo,
+           ManualTimeEntry_InDate, ManualTimeEntry_InTime, ManualTimeEntry_InPunchType, ManualTimeEntry_InReaderID,
+           ManualTimeEntry_OutDate, ManualTimeEntry_OutTime, ManualTimeEntry_OutPunchType, ManualTimeEntry_OutReaderID,
+           ManualTimeEntry_Reason, Clock_Address, Latitude_value, Longitude_value
+    FROM TA_Tbl_ManualTimeEntry
+    WHERE Clk_Process = 0 AND Clk_Flag = 0
+    ORDER BY ManualTimeEntry_Id;
+END $$
+
+-- #49: the terminals ("A": all of them).
+DROP PROCEDURE IF EXISTS Proc_TA_SelectTerminalDetails $$
+CREATE PROCEDURE Proc_TA_SelectTerminalDetails(IN Type VARCHAR(5), IN TerminalID BIGINT, IN UserGroupName VARCHAR(50))
+BEGIN
+    SELECT Terminal_Id, Terminal_ReaderID, Terminal_Description, Terminal_Status
+    FROM TA_Tbl_Terminal
+    WHERE Type = 'A' OR Terminal_Id = TerminalID;
+END $$
+
+-- ================================================================ ClockDetails look-ups, flags and errors (issue 3)
+-- ================================================================ end of issue 3
+
+-- ================================================================ pairing In and Out into clock details (issue 4)
+-- ================================================================ end of issue 4
+
+-- ================================================================ processed data (issue 5)
+-- ================================================================ end of issue 5
+
+-- ================================================================ manual time entries (issue 6)
+-- ================================================================ end of issue 6
+
+-- ================================================================ collecting text files and device databases (issues 7, 8)
+-- ================================================================ end of issues 7, 8
+
+-- ================================================================ iris-reader logs (issue 9)
+-- ================================================================ end of issue 9
+
+DELIMITER ;
+
+-- Web pages (issue 10)
