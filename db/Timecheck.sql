@@ -151,6 +151,74 @@ CREATE TABLE IF NOT EXISTS TA_Tbl_ManualTimeEntry (
     ReasonId INT NULL
 );
 
+-- Terminal punch codes: the punch type that each code means on a reader.
+CREATE TABLE IF NOT EXISTS TA_Tbl_PunchType (
+    PunchType_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PunchType_Name VARCHAR(50) NOT NULL,    -- "In", "Out", "Break In", ...
+    PunchType_Remarks VARCHAR(50) NULL,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_TerminalPunchType (
+    Terminal_ReaderID VARCHAR(50) NOT NULL,
+    PunchValue VARCHAR(20) NOT NULL,        -- the device's punch code (Clk_Type)
+    PunchType_Id INT NOT NULL,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (Terminal_ReaderID, PunchValue)
+);
+
+-- The directions a reader is mapped to at the entrance: "In", "Out", or both (free scan).
+CREATE TABLE IF NOT EXISTS TA_Tbl_TerminalEntrance (
+    Terminal_ReaderID VARCHAR(50) NOT NULL,
+    Type VARCHAR(3) NOT NULL,
+    PRIMARY KEY (Terminal_ReaderID, Type)
+);
+
+-- Clock details: one row an In and its Out, per employee and clock date.
+CREATE TABLE IF NOT EXISTS TA_Tbl_ClockDetails (
+    Clk_Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CompanyId VARCHAR(20) NULL,             -- the level id
+    Clk_EmpId VARCHAR(50) NOT NULL,
+    Clk_Date DATE NULL,                     -- the clock date
+    Clk_InDeviceId VARCHAR(50) NULL,
+    Clk_InDate DATE NULL,
+    Clk_InTime TIME NULL,
+    Clk_InPunchType VARCHAR(50) NULL,
+    Clk_OutDeviceId VARCHAR(50) NULL,
+    Clk_OutDate DATE NULL,
+    Clk_OutTime TIME NULL,
+    Clk_OutPunchType VARCHAR(50) NULL,
+    PunchType_Remarks VARCHAR(50) NULL,
+    Clk_Remarks VARCHAR(500) NULL,
+    Clk_User VARCHAR(50) NULL,
+    Clk_Status VARCHAR(5) NULL              -- "A" raw, "M" manual
+);
+
+CREATE TABLE IF NOT EXISTS TA_Tbl_VoidPunches (
+    VoidPunch_Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CompanyId VARCHAR(20) NULL,
+    Clk_EmpId VARCHAR(50) NOT NULL,
+    Clk_DeviceId VARCHAR(50) NULL,
+    Clk_Date DATE NULL,                     -- the clock date
+    Clk_PunchDate DATE NULL,
+    Clk_PunchTime TIME NULL,
+    Clk_PunchType VARCHAR(50) NULL,
+    PunchType_Remarks VARCHAR(50) NULL,
+    Clk_Remarks VARCHAR(500) NULL,
+    Clk_User VARCHAR(50) NULL,
+    Clk_Status VARCHAR(5) NULL,
+    Type VARCHAR(2) NOT NULL                -- "IV", "OV"
+);
+
+-- Errors recorded against a raw punch ("C") or a manual entry ("M", "MU").
+CREATE TABLE IF NOT EXISTS TA_Tbl_ErrorDetails (
+    Error_Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Clk_Id VARCHAR(50) NOT NULL,
+    ErrorMessage TEXT NOT NULL,
+    Type VARCHAR(2) NOT NULL,
+    Error_Date DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
 -- ---------------------------------------------------------------- functions
 
 DELIMITER $$
