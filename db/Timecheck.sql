@@ -329,6 +329,40 @@ END $$
 -- ================================================================ end of issue 5
 
 -- ================================================================ manual time entries (issue 6)
+
+-- #42: the employee's In ("I") or Out ("O") already in the clock details at that date and
+-- time on the entry's terminal (InReaderID is the terminal id): any row means skip that side.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingEmployeeRecordAvailedForParticularDate $$
+CREATE PROCEDURE Proc_TA_CheckingEmployeeRecordAvailedForParticularDate(IN inClk_EmpId VARCHAR(50), IN InReaderID VARCHAR(50),
+    IN InDate VARCHAR(50), IN InTime VARCHAR(50), IN type VARCHAR(1))
+BEGIN
+    SELECT c.Clk_Id
+    FROM TA_Tbl_ClockDetails c
+    JOIN TA_Tbl_Terminal t ON t.Terminal_Id = InReaderID
+    WHERE c.Clk_EmpId = inClk_EmpId
+      AND ((type = 'I' AND c.Clk_InDeviceId = t.Terminal_ReaderID AND c.Clk_InDate = fn_TA_Date(InDate) AND c.Clk_InTime = fn_TA_Time(InTime))
+        OR (type = 'O' AND c.Clk_OutDeviceId = t.Terminal_ReaderID AND c.Clk_OutDate = fn_TA_Date(InDate) AND c.Clk_OutTime = fn_TA_Time(InTime)));
+END $$
+
+-- #43: the reader id of a terminal.
+DROP PROCEDURE IF EXISTS Proc_TA_GetReaderDetails $$
+CREATE PROCEDURE Proc_TA_GetReaderDetails(IN inTerminalId INT)
+BEGIN
+    SELECT Terminal_ReaderID FROM TA_Tbl_Terminal WHERE Terminal_Id = inTerminalId;
+END $$
+
+-- #44: the reader's active punch code for an active punch type name (none: "").
+DROP PROCEDURE IF EXISTS Proc_TA_GetPunchValue $$
+CREATE PROCEDURE Proc_TA_GetPunchValue(IN inClk_DeviceId VARCHAR(50), IN inPunchType VARCHAR(50))
+BEGIN
+    SELECT tp.PunchValue
+    FROM TA_Tbl_TerminalPunchType tp
+    JOIN TA_Tbl_PunchType p ON p.PunchType_Id = tp.PunchType_Id
+    WHERE tp.Terminal_ReaderID = inClk_DeviceId AND p.PunchType_Name = inPunchType
+      AND tp.IsActive = 1 AND p.IsActive = 1
+    ORDER BY tp.PunchValue
+    LIMIT 1;
+END $$
 -- ================================================================ end of issue 6
 
 -- ================================================================ collecting text files and device databases (issues 7, 8)
