@@ -367,7 +367,7 @@ namespace TimecheckCollectRawConsole
             {
                 if (inDirectoryLevel > 0)
                 {
-                    strBackupDirPath = inBackupSourcePath + @"\" + inDirectoryInfo.Name;
+                    strBackupDirPath = Path.Combine(inBackupSourcePath, inDirectoryInfo.Name);
                     if (!Directory.Exists(strBackupDirPath))
                     {
                         DirectoryInfo dirInfo = Directory.CreateDirectory(strBackupDirPath);
@@ -381,7 +381,7 @@ namespace TimecheckCollectRawConsole
 
             foreach (FileInfo Files in fileInfo)
             {
-                gstrDataOutFile = Files.DirectoryName.ToString() + @"\" + Files.ToString();
+                gstrDataOutFile = Path.Combine(Files.DirectoryName.ToString(), Files.ToString());
                 try
                 {
                     //Pass the filepath and filename to the StreamReader constructor
@@ -649,7 +649,7 @@ namespace TimecheckCollectRawConsole
                     {
                         if (strBackupDirPath != string.Empty)
                         {
-                            File.Move(gstrDataOutFile, strBackupDirPath + @"\" + Path.GetFileName(Files.FullName) + DateTime.Now.ToString("ddMMyyyyhhmmss") + ".txt");
+                            File.Move(gstrDataOutFile, Path.Combine(strBackupDirPath, Path.GetFileName(Files.FullName) + DateTime.Now.ToString("ddMMyyyyhhmmss") + ".txt"));
                         }
                     }
                 }
