@@ -332,6 +332,24 @@ END $$
 -- ================================================================ end of issue 6
 
 -- ================================================================ collecting text files and device databases (issues 7, 8)
+-- #45: the configuration of a terminal data type (folders of text files, or a device database).
+DROP PROCEDURE IF EXISTS Proc_TA_GettingDeviceDataBaseDetails $$
+CREATE PROCEDURE Proc_TA_GettingDeviceDataBaseDetails(IN FileType VARCHAR(20), IN TerminalDataTypeId INT)
+BEGIN
+    SELECT t.*
+    FROM TA_Tbl_TerminalDataType t
+    WHERE t.TerminalDataType_Id = TerminalDataTypeId AND t.FileType = FileType;
+END $$
+
+-- #46: a collected punch, stored as received and not yet processed.
+DROP PROCEDURE IF EXISTS Proc_TA_InsertRawDataDetails $$
+CREATE PROCEDURE Proc_TA_InsertRawDataDetails(IN CLK_CARDID VARCHAR(50), IN CLK_DEVICEID VARCHAR(50), IN CLK_DATE VARCHAR(50),
+                                              IN CLK_TIME VARCHAR(50), IN CLK_TYPE VARCHAR(20))
+BEGIN
+    INSERT INTO TA_Tbl_Clk_RawData (Clk_CardId, Clk_DeviceId, Clk_Date, Clk_Time, Clk_Type, Clk_Flag, Clk_Process)
+    VALUES (CLK_CARDID, CLK_DEVICEID, CLK_DATE, CLK_TIME, CLK_TYPE, 0, 0);
+END $$
+
 -- ================================================================ end of issues 7, 8
 
 -- ================================================================ iris-reader logs (issue 9)
