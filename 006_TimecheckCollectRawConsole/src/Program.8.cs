@@ -51,7 +51,7 @@ namespace TimecheckCollectRawConsole
                     mm = Convert.ToInt16(dateTime.Substring(4, 2), 16).ToString("00");
                     yy = Convert.ToInt16(dateTime.Substring(0, 2), 16).ToString("00");
                 }
-                dateTime = dd + "/" + mm + "/" + yy;
+                dateTime = DateTime.ParseExact(dd + "/" + mm + "/" + yy, "dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture).ToString("d", Culture);
             }
             else if (inType == "T")
             {
