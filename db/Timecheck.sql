@@ -332,6 +332,12 @@ END $$
 -- ================================================================ end of issue 6
 
 -- ================================================================ collecting text files and device databases (issues 7, 8)
+-- The last log id collected from each monthly log table of a device database (ESSL).
+CREATE TABLE IF NOT EXISTS TA_Tbl_DeviceLogTableDetails (
+    DeviceLog_TableName VARCHAR(100) NOT NULL PRIMARY KEY,  -- <TableName><month>_<year>
+    LastLogID BIGINT NOT NULL DEFAULT 0
+) $$
+
 -- #45: the configuration of a terminal data type (folders of text files, or a device database).
 DROP PROCEDURE IF EXISTS Proc_TA_GettingDeviceDataBaseDetails $$
 CREATE PROCEDURE Proc_TA_GettingDeviceDataBaseDetails(IN FileType VARCHAR(20), IN TerminalDataTypeId INT)
@@ -350,6 +356,25 @@ BEGIN
     VALUES (CLK_CARDID, CLK_DEVICEID, CLK_DATE, CLK_TIME, CLK_TYPE, 0, 0);
 END $$
 
+-- #47: the last log id collected from a device log table (no row: none yet).
+DROP PROCEDURE IF EXISTS Proc_TA_GetDeviceLogTableDetails $$
+CREATE PROCEDURE Proc_TA_GetDeviceLogTableDetails(IN DeviceLog_TableName VARCHAR(100))
+BEGIN
+    SELECT d.LastLogID
+    FROM TA_Tbl_DeviceLogTableDetails d
+    WHERE d.DeviceLog_TableName = DeviceLog_TableName;
+END $$
+
+-- #48: stores a device log table's last log id. The caller passes 0 when it read no
+-- rows, so a stored id never goes back.
+DROP PROCEDURE IF EXISTS Proc_Ta_InsertAndUpdateDeviceLogTableDetails $$
+CREATE PROCEDURE Proc_Ta_InsertAndUpdateDeviceLogTableDetails(IN TblName VARCHAR(100), IN LastLogID DOUBLE)
+BEGIN
+    INSERT INTO TA_Tbl_DeviceLogTableDetails (DeviceLog_TableName, LastLogID)
+    VALUES (TblName, LastLogID)
+    ON DUPLICATE KEY UPDATE TA_Tbl_DeviceLogTableDetails.LastLogID =
+        GREATEST(TA_Tbl_DeviceLogTableDetails.LastLogID, VALUES(TA_Tbl_DeviceLogTableDetails.LastLogID));
+END $$
 -- ================================================================ end of issues 7, 8
 
 -- ================================================================ iris-reader logs (issue 9)
