@@ -335,6 +335,44 @@ END $$
 -- ================================================================ end of issues 7, 8
 
 -- ================================================================ iris-reader logs (issue 9)
+
+-- The iris logs already stored as raw punches, per terminal (reader id), so that
+-- InsertIrisLogsFromDevice stores each log once although the reader hands all its logs every run.
+CREATE TABLE IF NOT EXISTS TA_Tbl_IrisLog (
+    Terminal_ReaderID VARCHAR(50) NOT NULL,
+    LogUID INT NOT NULL,
+    PRIMARY KEY (Terminal_ReaderID, LogUID)
+) $$
+
+-- #50: the iris reader's "Recognition"/"Allowed" logs, as DataTable.WriteXml writes them
+-- (<DocumentElement><IrisLog_Table>...; Timestamp like "2024-01-31T08:05:00+00:00", the
+-- reader's local time followed by an offset that is dropped), become raw punches of the reader
+-- TerminalID: card = SubjectUID, date and time written as the program writes them ("1/31/2024",
+-- "8:05:00 AM"). The punch code (Clk_Type) is the reader id itself, as the device-database
+-- collection does for devices without punch codes: the terminal punch-code configuration
+-- (TA_Tbl_TerminalPunchType, PunchValue = the reader id) says what it means.
+-- A log stored before for that terminal (same LogUID) is skipped. ipAddress is not needed.
+DROP PROCEDURE IF EXISTS InsertIrisLogsFromDevice $$
+CREATE PROCEDURE InsertIrisLogsFromDevice(IN LogData LONGTEXT, IN ipAddress VARCHAR(100), IN TerminalID VARCHAR(50))
+BEGIN
+    DECLARE intCount INT DEFAULT ExtractValue(LogData, 'count(/DocumentElement/IrisLog_Table)');
+    DECLARE intRow INT DEFAULT 1;
+    DECLARE strRow VARCHAR(100);
+    DECLARE intLogUID INT;
+    DECLARE dtmTimestamp DATETIME;
+    WHILE intRow <= intCount DO
+        SET strRow = CONCAT('/DocumentElement/IrisLog_Table[', intRow, ']/');
+        SET intLogUID = ExtractValue(LogData, CONCAT(strRow, 'LogUID'));
+        IF NOT EXISTS (SELECT 1 FROM TA_Tbl_IrisLog WHERE Terminal_ReaderID = TerminalID AND LogUID = intLogUID) THEN
+            SET dtmTimestamp = STR_TO_DATE(LEFT(ExtractValue(LogData, CONCAT(strRow, 'Timestamp')), 19), '%Y-%m-%dT%H:%i:%s');
+            INSERT INTO TA_Tbl_Clk_RawData (Clk_CardId, Clk_DeviceId, Clk_Date, Clk_Time, Clk_Type, Clk_Flag, Clk_Process)
+            VALUES (ExtractValue(LogData, CONCAT(strRow, 'SubjectUID')), TerminalID,
+                    DATE_FORMAT(dtmTimestamp, '%c/%e/%Y'), DATE_FORMAT(dtmTimestamp, '%l:%i:%s %p'), TerminalID, 0, 0);
+            INSERT INTO TA_Tbl_IrisLog (Terminal_ReaderID, LogUID) VALUES (TerminalID, intLogUID);
+        END IF;
+        SET intRow = intRow + 1;
+    END WHILE;
+END $$
 -- ================================================================ end of issue 9
 
 DELIMITER ;
