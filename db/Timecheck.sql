@@ -320,6 +320,170 @@ BEGIN
 END $$
 
 -- ================================================================ ClockDetails look-ups, flags and errors (issue 3)
+-- #2: 0 = the reader is an active terminal and its punch code is an active punch type (PunchType: its name);
+-- 1 = no such active terminal; 2 = no such active punch code on it.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingTerminalStatus $$
+CREATE PROCEDURE Proc_TA_CheckingTerminalStatus(IN Terminal_ReaderID VARCHAR(50), IN inClk_Type VARCHAR(20))
+BEGIN
+    DECLARE strPunchType VARCHAR(50) DEFAULT NULL;
+    IF NOT EXISTS (SELECT 1 FROM TA_Tbl_Terminal t WHERE t.Terminal_ReaderID = Terminal_ReaderID AND t.Terminal_Status = 1) THEN
+        SELECT 1 AS Status, '' AS PunchType;
+    ELSE
+        SELECT p.PunchType_Name INTO strPunchType
+        FROM TA_Tbl_TerminalPunchType tp JOIN TA_Tbl_PunchType p ON p.PunchType_Id = tp.PunchType_Id
+        WHERE tp.Terminal_ReaderID = Terminal_ReaderID AND tp.PunchValue = inClk_Type AND tp.IsActive = 1 AND p.IsActive = 1
+        LIMIT 1;
+        SELECT IF(strPunchType IS NULL, 2, 0) AS Status, IFNULL(strPunchType, '') AS PunchType;
+    END IF;
+END $$
+
+-- #3: the shift allocated to the card on that date: -1 weekly off, 0 none.
+DROP PROCEDURE IF EXISTS Proc_TA_GetShiftIDForParticularDate $$
+CREATE PROCEDURE Proc_TA_GetShiftIDForParticularDate(IN Clk_EmpId VARCHAR(50), IN date VARCHAR(50), IN CompanyId INT, IN Clk_time VARCHAR(50))
+BEGIN
+    SELECT IFNULL((SELECT a.Shift_Id FROM TA_Tbl_ShiftAllocation a
+                   WHERE a.SwipeCardNo = Clk_EmpId AND a.Shift_Date = fn_TA_Date(date)), 0) AS Shift_Id;
+END $$
+
+-- #4: whether the shift is active ("True": the punch is processed).
+DROP PROCEDURE IF EXISTS Proc_TA_GetShiftUsingID $$
+CREATE PROCEDURE Proc_TA_GetShiftUsingID(IN ShiftID INT)
+BEGIN
+    SELECT s.IsActive FROM TA_Tbl_Shift s WHERE s.Shift_Id = ShiftID;
+END $$
+
+-- #5: the employee's organisation level.
+DROP PROCEDURE IF EXISTS Proc_Ta_GetLevelIdForService $$
+CREATE PROCEDURE Proc_Ta_GetLevelIdForService(IN inClk_EmpId VARCHAR(50), IN inClk_Date VARCHAR(50))
+BEGIN
+    SELECT e.Level_Id FROM TA_Tbl_Employee e WHERE e.SwipeCardNo = inClk_EmpId LIMIT 1;
+END $$
+
+-- #6: a level and its parent (ParentId 0: the level is the company).
+DROP PROCEDURE IF EXISTS Proc_TA_GetCompanyDetails $$
+CREATE PROCEDURE Proc_TA_GetCompanyDetails(IN LevelId INT)
+BEGIN
+    SELECT l.Id, l.ParentId, l.LevelName FROM TA_Tbl_OrganisationLevel l WHERE l.Id = LevelId;
+END $$
+
+-- #7: "NO" or "YES".
+DROP PROCEDURE IF EXISTS Proc_Ta_GettingIsAutoShiftEmployee $$
+CREATE PROCEDURE Proc_Ta_GettingIsAutoShiftEmployee(IN SwipeCardNo VARCHAR(50))
+BEGIN
+    SELECT e.IsAutoShift FROM TA_Tbl_Employee e WHERE e.SwipeCardNo = SwipeCardNo LIMIT 1;
+END $$
+
+-- #8: an auto-shift employee's clock date: the day (the punch's or the one before) on which an active
+-- shift's window, from MaxHoursBeforeShift (the company's, else the default row's) before its start to
+-- its end, holds the punch; the punch's date when none does.
+DROP PROCEDURE IF EXISTS Proc_TA_GetClockDateForAutoShiftEmployee $$
+CREATE PROCEDURE Proc_TA_GetClockDateForAutoShiftEmployee(IN SwipeCardNo VARCHAR(50), IN inClk_Date VARCHAR(50), IN inClk_Time VARCHAR(50), IN CompanyId INT)
+BEGIN
+    DECLARE dtmPunch DATETIME DEFAULT TIMESTAMP(fn_TA_Date(inClk_Date), fn_TA_Time(inClk_Time));
+    DECLARE tmMaxHours TIME DEFAULT IFNULL((SELECT fn_TA_Time(ss.MaxHoursBeforeShift) FROM TA_Tbl_ShiftSettings ss
+                                             WHERE ss.CompanyId IN (CompanyId, -1) ORDER BY ss.CompanyId = -1 LIMIT 1), '00:00:00');
+    DECLARE dtClockDate DATE DEFAULT NULL;
+    SELECT d.Day INTO dtClockDate
+    FROM (SELECT DATE(dtmPunch) AS Day UNION ALL SELECT DATE(dtmPunch) - INTERVAL 1 DAY) d
+    JOIN TA_Tbl_Shift s ON s.IsActive = 1 AND IFNULL(s.Shift_StartTime, '') <> '' AND IFNULL(s.Shift_EndTime, '') <> ''
+    WHERE dtmPunch BETWEEN TIMESTAMP(d.Day, fn_TA_Time(s.Shift_StartTime)) - INTERVAL TIME_TO_SEC(tmMaxHours) SECOND
+                       AND TIMESTAMP(d.Day + INTERVAL (fn_TA_Time(s.Shift_EndTime) <= fn_TA_Time(s.Shift_StartTime)) DAY, fn_TA_Time(s.Shift_EndTime))
+    ORDER BY d.Day DESC
+    LIMIT 1;
+    SELECT DATE_FORMAT(IFNULL(dtClockDate, DATE(dtmPunch)), '%c/%e/%Y') AS ClockDate;
+END $$
+
+-- #9: the punch type that an active punch code means on an active reader.
+DROP PROCEDURE IF EXISTS Proc_Ta_CheckingSpecificDeviceAndPunchTypeStatus $$
+CREATE PROCEDURE Proc_Ta_CheckingSpecificDeviceAndPunchTypeStatus(IN inClk_DeviceId VARCHAR(50), IN inClk_Type VARCHAR(20))
+BEGIN
+    SELECT p.PunchType_Name
+    FROM TA_Tbl_TerminalPunchType tp
+    JOIN TA_Tbl_PunchType p ON p.PunchType_Id = tp.PunchType_Id
+    JOIN TA_Tbl_Terminal t ON t.Terminal_ReaderID = tp.Terminal_ReaderID
+    WHERE tp.Terminal_ReaderID = inClk_DeviceId AND tp.PunchValue = inClk_Type
+      AND tp.IsActive = 1 AND p.IsActive = 1 AND t.Terminal_Status = 1
+    LIMIT 1;
+END $$
+
+-- #10: the remarks of the punch type.
+DROP PROCEDURE IF EXISTS Proc_Ta_GettingPunchTypeRemarks $$
+CREATE PROCEDURE Proc_Ta_GettingPunchTypeRemarks(IN Clk_Type VARCHAR(20), IN PunchType VARCHAR(50))
+BEGIN
+    SELECT p.PunchType_Remarks FROM TA_Tbl_PunchType p WHERE p.PunchType_Name = PunchType AND p.IsActive = 1 LIMIT 1;
+END $$
+
+-- #11: the card's clock-details punches (In when inClk_Type holds "I", Out when it holds "O")
+-- within PunchInterval minutes of this one.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckIgnoreDuplicatePunches $$
+CREATE PROCEDURE Proc_TA_CheckIgnoreDuplicatePunches(IN inShiftType TINYINT(1), IN inClk_CardId VARCHAR(50), IN inClk_Date VARCHAR(50),
+    IN inClk_Time VARCHAR(50), IN strClockDate VARCHAR(50), IN inClk_Type VARCHAR(5), IN gstrPunchInterval VARCHAR(20))
+BEGIN
+    DECLARE dtmPunch DATETIME DEFAULT TIMESTAMP(fn_TA_Date(inClk_Date), fn_TA_Time(inClk_Time));
+    DECLARE intSeconds INT DEFAULT CAST(IFNULL(NULLIF(TRIM(gstrPunchInterval), ''), '0') AS DECIMAL(10, 2)) * 60;
+    SELECT (SELECT COUNT(*) FROM TA_Tbl_ClockDetails c
+            WHERE inClk_Type LIKE '%I%' AND c.Clk_EmpId = inClk_CardId
+              AND ABS(TIMESTAMPDIFF(SECOND, TIMESTAMP(c.Clk_InDate, c.Clk_InTime), dtmPunch)) <= intSeconds)
+         + (SELECT COUNT(*) FROM TA_Tbl_ClockDetails c
+            WHERE inClk_Type LIKE '%O%' AND c.Clk_EmpId = inClk_CardId
+              AND ABS(TIMESTAMPDIFF(SECOND, TIMESTAMP(c.Clk_OutDate, c.Clk_OutTime), dtmPunch)) <= intSeconds) AS DuplicateCount;
+END $$
+
+-- #12: the card's punches at exactly that date and time, in clock details and void punches.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckExactDuplicateRecordExists $$
+CREATE PROCEDURE Proc_TA_CheckExactDuplicateRecordExists(IN Clk_CardId VARCHAR(50), IN Clk_Date VARCHAR(50), IN Clk_Time VARCHAR(50))
+BEGIN
+    DECLARE dtDate DATE DEFAULT fn_TA_Date(Clk_Date);
+    DECLARE tmTime TIME DEFAULT fn_TA_Time(Clk_Time);
+    SELECT (SELECT COUNT(*) FROM TA_Tbl_ClockDetails c WHERE c.Clk_EmpId = Clk_CardId
+              AND ((c.Clk_InDate = dtDate AND c.Clk_InTime = tmTime) OR (c.Clk_OutDate = dtDate AND c.Clk_OutTime = tmTime)))
+         + (SELECT COUNT(*) FROM TA_Tbl_VoidPunches v WHERE v.Clk_EmpId = Clk_CardId
+              AND v.Clk_PunchDate = dtDate AND v.Clk_PunchTime = tmTime) AS Count;
+END $$
+
+-- #13: "C": how many directions the reader is mapped to at the entrance; "T": its direction.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingDeviceMappingInEntrance $$
+CREATE PROCEDURE Proc_TA_CheckingDeviceMappingInEntrance(IN Clk_DeviceId VARCHAR(50), IN Type VARCHAR(2))
+BEGIN
+    IF Type = 'C' THEN
+        SELECT COUNT(*) AS count FROM TA_Tbl_TerminalEntrance e WHERE e.Terminal_ReaderID = Clk_DeviceId;
+    ELSE
+        SELECT e.Type FROM TA_Tbl_TerminalEntrance e WHERE e.Terminal_ReaderID = Clk_DeviceId LIMIT 1;
+    END IF;
+END $$
+
+-- #14: a break punch stored in clock details (Break In on the In side, Break Out on the Out side)
+-- belongs to the clock date of the punches it corresponds to.
+DROP PROCEDURE IF EXISTS Proc_Ta_MappingCorrespondingPunches $$
+CREATE PROCEDURE Proc_Ta_MappingCorrespondingPunches(IN clk_empid VARCHAR(50), IN clk_InOrOutDeviceId VARCHAR(50), IN clk_InOrOutDate VARCHAR(50),
+    IN clk_InOrOutTime VARCHAR(50), IN clk_InOrOutPunchType VARCHAR(50), IN clk_date VARCHAR(50))
+BEGIN
+    UPDATE TA_Tbl_ClockDetails c SET c.Clk_Date = fn_TA_Date(clk_date)
+    WHERE c.Clk_EmpId = clk_empid
+      AND ((clk_InOrOutPunchType = 'Break In' AND c.Clk_InDeviceId = clk_InOrOutDeviceId
+            AND c.Clk_InDate = fn_TA_Date(clk_InOrOutDate) AND c.Clk_InTime = fn_TA_Time(clk_InOrOutTime))
+        OR (clk_InOrOutPunchType = 'Break Out' AND c.Clk_OutDeviceId = clk_InOrOutDeviceId
+            AND c.Clk_OutDate = fn_TA_Date(clk_InOrOutDate) AND c.Clk_OutTime = fn_TA_Time(clk_InOrOutTime)));
+END $$
+
+-- #15: flags a raw punch ("C", by Clk_Id) or a manual entry ("M", "MU", by ManualTimeEntry_Id).
+DROP PROCEDURE IF EXISTS Proc_TA_UpdateRawDataFlag $$
+CREATE PROCEDURE Proc_TA_UpdateRawDataFlag(IN CLK_ID BIGINT, IN ReasonId INT, IN Clk_Flag INT, IN Clk_Process INT, IN Type VARCHAR(2))
+BEGIN
+    IF Type = 'C' THEN
+        UPDATE TA_Tbl_Clk_RawData r SET r.ReasonId = ReasonId, r.Clk_Flag = Clk_Flag, r.Clk_Process = Clk_Process WHERE r.Clk_Id = CLK_ID;
+    ELSEIF Type IN ('M', 'MU') THEN
+        UPDATE TA_Tbl_ManualTimeEntry m SET m.ReasonId = ReasonId, m.Clk_Flag = Clk_Flag, m.Clk_Process = Clk_Process WHERE m.ManualTimeEntry_Id = CLK_ID;
+    END IF;
+END $$
+
+-- #16: records an error against a raw punch ("C") or a manual entry ("M", "MU").
+DROP PROCEDURE IF EXISTS Proc_TA_WriteErrorDetails $$
+CREATE PROCEDURE Proc_TA_WriteErrorDetails(IN Clk_Id VARCHAR(50), IN strErrorMessage TEXT, IN Type VARCHAR(2))
+BEGIN
+    INSERT INTO TA_Tbl_ErrorDetails (Clk_Id, ErrorMessage, Type) VALUES (Clk_Id, strErrorMessage, Type);
+END $$
+
 -- ================================================================ end of issue 3
 
 -- ================================================================ pairing In and Out into clock details (issue 4)
