@@ -585,3 +585,21 @@ END $$
 DELIMITER ;
 
 -- Web pages (issue 10)
+DELIMITER $$
+
+-- cls_Common.GetOrgLevel_FromLevelID: the organisation level's name (LevelName_Remote.aspx).
+DROP PROCEDURE IF EXISTS Proc_TA_GetOrgLevel_FromLevelID $$
+CREATE PROCEDURE Proc_TA_GetOrgLevel_FromLevelID(IN Level_Id INT)
+BEGIN
+    SELECT l.Id, l.ParentId, l.LevelName AS levelName FROM TA_Tbl_OrganisationLevel l WHERE l.Id = Level_Id;
+END $$
+
+-- ShiftAllocationEvendata.SelectEmployeeDetails: the employee's details (AjaxShiftRequtionpage.aspx).
+DROP PROCEDURE IF EXISTS Proc_TA_SelectEmployeeDetails $$
+CREATE PROCEDURE Proc_TA_SelectEmployeeDetails(IN Employee_Id INT)
+BEGIN
+    SELECT e.Employee_Id, e.Employee_Code, e.Employee_Name, e.SwipeCardNo, e.Level_Id, e.IsAutoShift
+    FROM TA_Tbl_Employee e WHERE e.Employee_Id = Employee_Id;
+END $$
+
+DELIMITER ;

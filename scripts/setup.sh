@@ -5,7 +5,7 @@ set -e
 cd "$(dirname "$0")/.."
 
 missing=""
-for package in mono-complete mariadb-server; do
+for package in mono-complete mariadb-server nginx-light mono-fastcgi-server4; do
     dpkg -s "$package" >/dev/null 2>&1 || missing="$missing $package"
 done
 if [ -n "$missing" ]; then

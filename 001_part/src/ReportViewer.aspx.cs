@@ -6,9 +6,6 @@ using System.Resources;
 using System.Threading;
 using System.Web.Configuration;
 using System.Web;
-using Bat = BusinessAccessLayer;
-using Constants = Utilities.Constants;
-using Utilities;
 using Base;
 
 public partial class Reports_ReportViewer : BasePage

@@ -7,11 +7,8 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data;
-using Microsoft.ApplicationBlocks.Data;
 using System.Data.SqlClient;
 using Base;
-using DevExpress.Web;
-using DevExpress.Web.Data;
 public partial class Masters_LevelName_Remote : Base.BasePage
 {
     cls_Common objcommon = new cls_Common();

@@ -17,14 +17,6 @@ using System.Web.UI.WebControls.WebParts;
 public partial class Transactions_TA_UI_Transactions_BonusLeaveList : Base.BasePage
 {
     System.Resources.ResourceManager rm;
-    protected new System.Web.Profile.DefaultProfile Profile
-    {
-        get { return (System.Web.Profile.DefaultProfile)base.Context.Profile; }
-    }
-    protected new ASP.global_asax ApplicationInstance
-    {
-        get { return (ASP.global_asax)base.Context.ApplicationInstance; }
-    }
 
     protected override void Page_Load(object sender, EventArgs e)
     {

@@ -1,0 +1,130 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace TimeCheck.Tests
+{
+    /// <summary>
+    /// The web pages, over HTTP through the host that scripts/web.sh starts (started here when it is not up),
+    /// signed in through the stand-in stubs/SignIn.aspx.
+    /// </summary>
+    public class WebPagesTests
+    {
+        const string Site = "http://127.0.0.1:8080/";
+        readonly CookieContainer cookies = new CookieContainer();
+
+        public WebPagesTests()
+        {
+            using (Process web = Process.Start(new ProcessStartInfo("bash", "scripts/web.sh") { UseShellExecute = false, WorkingDirectory = TestDatabase.RepositoryRoot }))
+            {
+                web.WaitForExit();
+                Assert.Equal(0, web.ExitCode);
+            }
+        }
+
+        HttpWebResponse Send(string path, string form)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Site + path);
+            request.CookieContainer = cookies;
+            request.AllowAutoRedirect = false;
+            if (form != null)
+            {
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                using (StreamWriter writer = new StreamWriter(request.GetRequestStream()))
+                    writer.Write(form);
+            }
+            try
+            {
+                return (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                return (HttpWebResponse)e.Response;
+            }
+        }
+
+        string Get(string path)
+        {
+            using (HttpWebResponse response = Send(path, null))
+            {
+                string body = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                Assert.True(response.StatusCode == HttpStatusCode.OK, path + " answered " + response.StatusCode + ": " + body);
+                return body;
+            }
+        }
+
+        void SignIn(object empAutoId)
+        {
+            Get("stubs/SignIn.aspx?selectedculture=en-US&Session_ActiveLanguage=Resources.English&EmpAutoID=" + empAutoId);
+        }
+
+        [Fact]
+        public void ReportViewerShowsSwipeDataInPdfModeAndOtherReportsWithNavigation()
+        {
+            SignIn(1);
+
+            string swipeData = Get("001_part/src/ReportViewer.aspx?ReportName=EmployeeSwipeData");
+            Assert.Contains("id=\"rptViewer\" data-printmode=\"Pdf\" data-toolpanelview=\"None\"", swipeData);
+            Assert.DoesNotContain("id=\"btnFirst\"", swipeData);
+            Assert.DoesNotContain("id=\"lbltotal\"", swipeData);
+
+            string other = Get("001_part/src/ReportViewer.aspx?ReportName=MonthlyAttendance&rptType=1&HeaderVar1=1/1/2024&HeaderVar2=1/31/2024");
+            Assert.Contains("id=\"rptViewer\" data-printmode=\"ActiveX\"", other);
+            Assert.Contains("id=\"btnFirst\"", other);
+            Assert.Contains("id=\"lbltotal\"", other);
+        }
+
+        [Fact]
+        public void LevelNameAnswersTheLevelsName()
+        {
+            TestDatabase.Reset();
+            TestDatabase.Execute("INSERT INTO TA_Tbl_OrganisationLevel (Id, ParentId, LevelName) VALUES (1, 0, 'Head Office'), (2, 1, 'North Plant')");
+
+            Assert.Equal("Head Office", Get("002_part/src/LevelName_Remote.aspx?Level_Id=1"));
+            Assert.Equal("North Plant", Get("002_part/src/LevelName_Remote.aspx?Level_Id=2"));
+        }
+
+        [Theory]
+        [InlineData("btn_add=Add", "TA_UI_MasterTransportationMappingAdd.aspx")]
+        [InlineData("btn_cancel=Cancel", "TA_UI_MasterTransportationMappingMain.aspx")]
+        public void TransportationMappingListRedirectsOnAddAndCancel(string button, string page)
+        {
+            string path = "003_part/src/Master_TA_UI_MasterTransportationMappingList.aspx";
+            string list = Get(path);
+            string form = button;
+            foreach (string field in new[] { "__VIEWSTATE", "__EVENTVALIDATION" })
+                form += "&" + field + "=" + Uri.EscapeDataString(Regex.Match(list, "id=\"" + field + "\" value=\"([^\"]*)\"").Groups[1].Value);
+
+            using (HttpWebResponse response = Send(path, form))
+            {
+                Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+                Assert.EndsWith("/003_part/src/" + page, response.Headers["Location"]);
+            }
+        }
+
+        [Fact]
+        public void ShiftRequisitionLoadsTheSignedInEmployee()
+        {
+            TestDatabase.Reset();
+            TestDatabase.Execute("INSERT INTO TA_Tbl_Employee (Employee_Code, Employee_Name, SwipeCardNo, Level_Id) VALUES ('E1', 'Asha', '1001', 1)");
+            SignIn(TestDatabase.Query("SELECT Employee_Id FROM TA_Tbl_Employee WHERE Employee_Code = 'E1'").Rows[0][0]);
+
+            Get("004_part/src/AjaxShiftRequtionpage.aspx");
+        }
+
+        [Fact]
+        public void BonusLeaveListShowsItsCaptionsInTheSessionsLanguage()
+        {
+            SignIn(1);
+
+            string page = Get("005_part/src/BonusLeaveList.aspx");
+            Assert.Contains(">Bonus Leave</span>", page);
+            Assert.Contains(">Bonus Leave Allocation</span>", page);
+            Assert.Contains(">Bonus Leave Approval</span>", page);
+        }
+    }
+}
