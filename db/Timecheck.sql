@@ -323,6 +323,244 @@ END $$
 -- ================================================================ end of issue 3
 
 -- ================================================================ pairing In and Out into clock details (issue 4)
+-- A clock-details row holds one In and its Out; its punch date-times are
+-- TIMESTAMP(Clk_InDate, Clk_InTime) and TIMESTAMP(Clk_OutDate, Clk_OutTime).
+-- Reader lists (strOutDeviceId) come from #18 joined as r1','r2',...,'rn.
+
+-- #17: the employee's clock-details punches in that direction ("I"/"O") at that date and time.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingDataExistsOrNotUsingPunchType $$
+CREATE PROCEDURE Proc_TA_CheckingDataExistsOrNotUsingPunchType(IN PunchType VARCHAR(5), IN inClk_EmpId VARCHAR(50), IN inClk_Date VARCHAR(100), IN inClk_Time VARCHAR(100))
+BEGIN
+    SELECT COUNT(*) AS RecordCount
+    FROM TA_Tbl_ClockDetails cd
+    WHERE cd.Clk_EmpId = inClk_EmpId
+      AND ((PunchType = 'I' AND cd.Clk_InDate = fn_TA_Date(inClk_Date) AND cd.Clk_InTime = fn_TA_Time(inClk_Time))
+        OR (PunchType = 'O' AND cd.Clk_OutDate = fn_TA_Date(inClk_Date) AND cd.Clk_OutTime = fn_TA_Time(inClk_Time)));
+END $$
+
+-- #18: the readers of the other direction: for an In ("I") the readers mapped Out, for an Out ("O") those mapped In.
+DROP PROCEDURE IF EXISTS Proc_TA_GetEquivalentDeviceDetails $$
+CREATE PROCEDURE Proc_TA_GetEquivalentDeviceDetails(IN Type VARCHAR(5))
+BEGIN
+    SELECT DISTINCT t.Terminal_ReaderID
+    FROM TA_Tbl_Terminal t
+    JOIN TA_Tbl_TerminalEntrance e ON e.Terminal_ReaderID = t.Terminal_ReaderID
+    WHERE e.Type = IF(Type = 'I', 'Out', 'In')
+    ORDER BY t.Terminal_ReaderID;
+END $$
+
+-- #19: the row whose In ("I") or Out ("O") the new punch replaces: the new punch lies between the row's In and Out,
+-- and the row's other side was punched at one of the listed readers.
+DROP PROCEDURE IF EXISTS Proc_TA_GettingDataFromClockDetails $$
+CREATE PROCEDURE Proc_TA_GettingDataFromClockDetails(IN inClk_EmpId VARCHAR(50), IN strOutDeviceId VARCHAR(4000), IN strInDateTime VARCHAR(100), IN Type VARCHAR(5))
+BEGIN
+    DECLARE dtmPunch DATETIME DEFAULT fn_TA_DateTime(strInDateTime);
+    DECLARE strReaders VARCHAR(4000) DEFAULT REPLACE(strOutDeviceId, '''', '');
+    SELECT cd.Clk_Id, cd.Clk_EmpId, cd.Clk_InDeviceId, cd.Clk_InDate, cd.Clk_InTime, cd.Clk_InPunchType,
+           cd.Clk_OutDeviceId, cd.Clk_OutDate, cd.Clk_OutTime, cd.PunchType_Remarks, cd.Clk_Remarks
+    FROM TA_Tbl_ClockDetails cd
+    WHERE cd.Clk_EmpId = inClk_EmpId
+      AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) < dtmPunch
+      AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmPunch
+      AND FIND_IN_SET(IF(Type = 'I', cd.Clk_OutDeviceId, cd.Clk_InDeviceId), strReaders) > 0
+    ORDER BY cd.Clk_Id
+    LIMIT 1;
+END $$
+
+-- #20: the row of the clock date that the new punch pairs with: for an In ("I") the first Out-only row
+-- after it, for an Out ("O") the last In-only row before it; the row's punch was at one of the listed readers.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingDataExistsAlready $$
+CREATE PROCEDURE Proc_TA_CheckingDataExistsAlready(IN inClk_EmpId VARCHAR(50), IN strOutDeviceId VARCHAR(4000), IN strInDateTime VARCHAR(100), IN gstrClockDate VARCHAR(100), IN Type VARCHAR(5))
+BEGIN
+    DECLARE dtmPunch DATETIME DEFAULT fn_TA_DateTime(strInDateTime);
+    DECLARE strReaders VARCHAR(4000) DEFAULT REPLACE(strOutDeviceId, '''', '');
+    IF Type = 'I' THEN
+        SELECT cd.Clk_Id, cd.Clk_OutDate, cd.Clk_OutTime
+        FROM TA_Tbl_ClockDetails cd
+        WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = fn_TA_Date(gstrClockDate)
+          AND cd.Clk_InTime IS NULL AND cd.Clk_OutTime IS NOT NULL
+          AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmPunch
+          AND FIND_IN_SET(cd.Clk_OutDeviceId, strReaders) > 0
+        ORDER BY TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime), cd.Clk_Id
+        LIMIT 1;
+    ELSE
+        SELECT cd.Clk_Id, cd.Clk_InDate, cd.Clk_InTime
+        FROM TA_Tbl_ClockDetails cd
+        WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = fn_TA_Date(gstrClockDate)
+          AND cd.Clk_OutTime IS NULL AND cd.Clk_InTime IS NOT NULL
+          AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) < dtmPunch
+          AND FIND_IN_SET(cd.Clk_InDeviceId, strReaders) > 0
+        ORDER BY TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) DESC, cd.Clk_Id DESC
+        LIMIT 1;
+    END IF;
+END $$
+
+-- #21: the employee's clock-details punches (In or Out) strictly between the two date-times; always one row.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingAnyNonMappedInDataExists $$
+CREATE PROCEDURE Proc_TA_CheckingAnyNonMappedInDataExists(IN strInDateTime VARCHAR(100), IN strOutDateTime VARCHAR(100), IN inClk_EmpId VARCHAR(50), IN Type VARCHAR(5))
+BEGIN
+    DECLARE dtmFrom DATETIME DEFAULT fn_TA_DateTime(strInDateTime);
+    DECLARE dtmTo DATETIME DEFAULT fn_TA_DateTime(strOutDateTime);
+    SELECT (SELECT COUNT(*) FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_EmpId = inClk_EmpId
+                AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) > dtmFrom AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) < dtmTo)
+         + (SELECT COUNT(*) FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_EmpId = inClk_EmpId
+                AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmFrom AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) < dtmTo) AS RecordCount;
+END $$
+
+-- #22: writes the punch onto the In ("I", with the clock date) or the Out ("O") of row Clk_Id.
+DROP PROCEDURE IF EXISTS Proc_TA_UpdateInAndOutPunchDetails $$
+CREATE PROCEDURE Proc_TA_UpdateInAndOutPunchDetails(IN inClk_DeviceId VARCHAR(50), IN inClk_Date VARCHAR(100), IN inClk_Time VARCHAR(100), IN inClk_Type VARCHAR(50),
+    IN inClk_Remarks VARCHAR(500), IN inClk_User VARCHAR(50), IN gstrClockDate VARCHAR(100), IN inClk_Status VARCHAR(5), IN Clk_Id VARCHAR(20),
+    IN Type VARCHAR(5), IN RecordFromClockdetails INT, IN strPunchTypeRemarksId VARCHAR(50))
+BEGIN
+    IF Type = 'I' THEN
+        UPDATE TA_Tbl_ClockDetails cd
+        SET cd.Clk_InDeviceId = inClk_DeviceId, cd.Clk_InDate = fn_TA_Date(inClk_Date), cd.Clk_InTime = fn_TA_Time(inClk_Time),
+            cd.Clk_InPunchType = inClk_Type, cd.Clk_Date = IFNULL(fn_TA_Date(gstrClockDate), cd.Clk_Date),
+            cd.Clk_Remarks = inClk_Remarks, cd.Clk_User = inClk_User, cd.Clk_Status = inClk_Status
+        WHERE cd.Clk_Id = Clk_Id;
+    ELSEIF Type = 'O' THEN
+        UPDATE TA_Tbl_ClockDetails cd
+        SET cd.Clk_OutDeviceId = inClk_DeviceId, cd.Clk_OutDate = fn_TA_Date(inClk_Date), cd.Clk_OutTime = fn_TA_Time(inClk_Time),
+            cd.Clk_OutPunchType = inClk_Type, cd.PunchType_Remarks = IF(RecordFromClockdetails <> 0, strPunchTypeRemarksId, cd.PunchType_Remarks),
+            cd.Clk_Remarks = inClk_Remarks, cd.Clk_User = inClk_User, cd.Clk_Status = inClk_Status
+        WHERE cd.Clk_Id = Clk_Id;
+    END IF;
+END $$
+
+-- #23: a new clock-details row holding an In ("I") or an Out ("O"), or a void punch ("IV"/"OV").
+DROP PROCEDURE IF EXISTS Proc_TA_InsertInAndOutPunchDetails $$
+CREATE PROCEDURE Proc_TA_InsertInAndOutPunchDetails(IN gstrCompanyId VARCHAR(20), IN inClk_EmpId VARCHAR(50), IN inClk_DeviceId VARCHAR(50), IN inClk_Date VARCHAR(100),
+    IN inClk_Time VARCHAR(100), IN inPunchType VARCHAR(50), IN gstrClockDate VARCHAR(100), IN inClk_Remarks VARCHAR(500), IN inClk_User VARCHAR(50),
+    IN inClk_Status VARCHAR(5), IN Type VARCHAR(5), IN PunchType_Remarks VARCHAR(50))
+BEGIN
+    IF Type = 'I' THEN
+        INSERT INTO TA_Tbl_ClockDetails (CompanyId, Clk_EmpId, Clk_Date, Clk_InDeviceId, Clk_InDate, Clk_InTime, Clk_InPunchType,
+                                         PunchType_Remarks, Clk_Remarks, Clk_User, Clk_Status)
+        VALUES (NULLIF(gstrCompanyId, ''), inClk_EmpId, fn_TA_Date(gstrClockDate), inClk_DeviceId, fn_TA_Date(inClk_Date), fn_TA_Time(inClk_Time), inPunchType,
+                PunchType_Remarks, inClk_Remarks, inClk_User, inClk_Status);
+    ELSEIF Type = 'O' THEN
+        INSERT INTO TA_Tbl_ClockDetails (CompanyId, Clk_EmpId, Clk_Date, Clk_OutDeviceId, Clk_OutDate, Clk_OutTime, Clk_OutPunchType,
+                                         PunchType_Remarks, Clk_Remarks, Clk_User, Clk_Status)
+        VALUES (NULLIF(gstrCompanyId, ''), inClk_EmpId, fn_TA_Date(gstrClockDate), inClk_DeviceId, fn_TA_Date(inClk_Date), fn_TA_Time(inClk_Time), inPunchType,
+                PunchType_Remarks, inClk_Remarks, inClk_User, inClk_Status);
+    ELSEIF Type IN ('IV', 'OV') THEN
+        INSERT INTO TA_Tbl_VoidPunches (CompanyId, Clk_EmpId, Clk_DeviceId, Clk_Date, Clk_PunchDate, Clk_PunchTime, Clk_PunchType,
+                                        PunchType_Remarks, Clk_Remarks, Clk_User, Clk_Status, Type)
+        VALUES (NULLIF(gstrCompanyId, ''), inClk_EmpId, inClk_DeviceId, fn_TA_Date(gstrClockDate), fn_TA_Date(inClk_Date), fn_TA_Time(inClk_Time), inPunchType,
+                PunchType_Remarks, inClk_Remarks, inClk_User, inClk_Status, Type);
+    END IF;
+END $$
+
+-- #24: the row of the clock date whose In and Out lie on either side of the punch (free scan).
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData $$
+CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData(IN inClk_EmpId VARCHAR(50), IN gstrClockDate VARCHAR(100), IN strDateTime VARCHAR(100))
+BEGIN
+    DECLARE dtmPunch DATETIME DEFAULT fn_TA_DateTime(strDateTime);
+    SELECT cd.Clk_Id
+    FROM TA_Tbl_ClockDetails cd
+    WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = fn_TA_Date(gstrClockDate)
+      AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) < dtmPunch
+      AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmPunch
+    ORDER BY cd.Clk_Id
+    LIMIT 1;
+END $$
+
+-- #25: the punches of the clock date around the punch: the last Out before it (Type "Out")
+-- and the first In after it (Type "In"), each with its row and date-time.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData1 $$
+CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData1(IN inClk_EmpId VARCHAR(50), IN gstrClockDate VARCHAR(100), IN strDateTime VARCHAR(100))
+BEGIN
+    DECLARE dtmPunch DATETIME DEFAULT fn_TA_DateTime(strDateTime);
+    DECLARE dtmClockDate DATE DEFAULT fn_TA_Date(gstrClockDate);
+    (SELECT cd.Clk_Id, 'Out' AS Type, TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) AS PunchDateTime
+     FROM TA_Tbl_ClockDetails cd
+     WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = dtmClockDate AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) < dtmPunch
+     ORDER BY PunchDateTime DESC LIMIT 1)
+    UNION ALL
+    (SELECT cd.Clk_Id, 'In' AS Type, TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) AS PunchDateTime
+     FROM TA_Tbl_ClockDetails cd
+     WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = dtmClockDate AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) > dtmPunch
+     ORDER BY PunchDateTime LIMIT 1);
+END $$
+
+-- #26: the first row of the clock date, with its In date-time.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData2 $$
+CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData2(IN inClk_EmpId VARCHAR(50), IN gstrClockDate VARCHAR(100), IN strDateTime VARCHAR(100))
+BEGIN
+    SELECT cd.Clk_Id, TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) AS InDateTime
+    FROM TA_Tbl_ClockDetails cd
+    WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = fn_TA_Date(gstrClockDate) AND cd.Clk_InTime IS NOT NULL
+    ORDER BY InDateTime, cd.Clk_Id
+    LIMIT 1;
+END $$
+
+-- #27: the employee's rows whose In is on the punch's date; Type "F" when the In was punched at a
+-- free-scan reader (mapped both In and Out), "N" otherwise.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData3 $$
+CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData3(IN inClk_EmpId VARCHAR(50), IN strDateTime VARCHAR(100))
+BEGIN
+    SELECT cd.Clk_Id, cd.Clk_OutDate,
+           IF((SELECT COUNT(*) FROM TA_Tbl_TerminalEntrance e WHERE e.Terminal_ReaderID = cd.Clk_InDeviceId) > 1, 'F', 'N') AS Type
+    FROM TA_Tbl_ClockDetails cd
+    WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_InDate = fn_TA_Date(strDateTime)
+    ORDER BY TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime), cd.Clk_Id;
+END $$
+
+-- #28: the employee's In and Out punches later than the date-time.
+DROP PROCEDURE IF EXISTS Proc_Ta_CountTotInAndOutPunches $$
+CREATE PROCEDURE Proc_Ta_CountTotInAndOutPunches(IN inClk_EmpId VARCHAR(50), IN strOutDateTime VARCHAR(100))
+BEGIN
+    DECLARE dtmFrom DATETIME DEFAULT fn_TA_DateTime(strOutDateTime);
+    SELECT (SELECT COUNT(*) FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_EmpId = inClk_EmpId AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) > dtmFrom)
+         + (SELECT COUNT(*) FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_EmpId = inClk_EmpId AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmFrom) AS Count;
+END $$
+
+-- #29: row inClk_Id with its Out ("O") or In ("I") punch.
+DROP PROCEDURE IF EXISTS Proc_TA_GetInAndOutPunchDetails $$
+CREATE PROCEDURE Proc_TA_GetInAndOutPunchDetails(IN inClk_Id INT, IN Type VARCHAR(5))
+BEGIN
+    IF Type = 'O' THEN
+        SELECT cd.Clk_EmpId, cd.Clk_OutDeviceId, cd.Clk_OutDate, cd.Clk_OutTime, cd.Clk_Date
+        FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_Id = inClk_Id;
+    ELSE
+        SELECT cd.Clk_EmpId, cd.Clk_InDeviceId, cd.Clk_InDate, cd.Clk_InTime, cd.Clk_Date
+        FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_Id = inClk_Id;
+    END IF;
+END $$
+
+-- #30: the row of the clock date that a free-scan punch goes into:
+-- "R" the first row whose In is later than the punch (a displaced Out becomes its In),
+-- "U" the first row with an Out later than the punch and no In, "T" the last row with an In earlier than the punch and no Out.
+DROP PROCEDURE IF EXISTS Proc_Ta_GetClockID_FirstData $$
+CREATE PROCEDURE Proc_Ta_GetClockID_FirstData(IN inClk_EmpId VARCHAR(50), IN strInDateTime VARCHAR(100), IN gstrClockDate VARCHAR(100), IN Type VARCHAR(5))
+BEGIN
+    DECLARE dtmPunch DATETIME DEFAULT fn_TA_DateTime(strInDateTime);
+    DECLARE dtmClockDate DATE DEFAULT fn_TA_Date(gstrClockDate);
+    IF Type = 'R' THEN
+        SELECT cd.Clk_Id FROM TA_Tbl_ClockDetails cd
+        WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = dtmClockDate AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) > dtmPunch
+        ORDER BY TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime), cd.Clk_Id LIMIT 1;
+    ELSEIF Type = 'U' THEN
+        SELECT cd.Clk_Id FROM TA_Tbl_ClockDetails cd
+        WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = dtmClockDate AND cd.Clk_InTime IS NULL
+          AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmPunch
+        ORDER BY TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime), cd.Clk_Id LIMIT 1;
+    ELSEIF Type = 'T' THEN
+        SELECT cd.Clk_Id FROM TA_Tbl_ClockDetails cd
+        WHERE cd.Clk_EmpId = inClk_EmpId AND cd.Clk_Date = dtmClockDate AND cd.Clk_OutTime IS NULL
+          AND TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) < dtmPunch
+        ORDER BY TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime) DESC, cd.Clk_Id DESC LIMIT 1;
+    END IF;
+END $$
+
+-- #31: a row when the employee has any clock details.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingEmployeeAvailedInClockDetails $$
+CREATE PROCEDURE Proc_TA_CheckingEmployeeAvailedInClockDetails(IN inClk_EmpId VARCHAR(50))
+BEGIN
+    SELECT cd.Clk_Id FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_EmpId = inClk_EmpId LIMIT 1;
+END $$
+
 -- ================================================================ end of issue 4
 
 -- ================================================================ processed data (issue 5)
