@@ -326,6 +326,155 @@ END $$
 -- ================================================================ end of issue 4
 
 -- ================================================================ processed data (issue 5)
+-- Holidays: a date that is a holiday gets no late-in or early-out mark.
+CREATE TABLE IF NOT EXISTS TA_Tbl_Holiday (
+    Holiday_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Holiday_Date DATE NOT NULL,
+    Holiday_Name VARCHAR(100) NULL
+) $$
+
+-- Permissions: time off within a day, applied for by an employee (card no).
+CREATE TABLE IF NOT EXISTS TA_Tbl_Permission (
+    Permission_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SwipeCardNo VARCHAR(50) NOT NULL,
+    Permission_Date DATE NOT NULL,
+    Permission_FromTime TIME NOT NULL,
+    Permission_ToTime TIME NOT NULL
+) $$
+
+-- Leave, one row a day: "First half", "Second half" or "Full day".
+CREATE TABLE IF NOT EXISTS TA_Tbl_Leave (
+    Leave_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SwipeCardNo VARCHAR(50) NOT NULL,
+    Leave_Date DATE NOT NULL,
+    Leave_SessionFrom VARCHAR(20) NOT NULL
+) $$
+
+-- Processed data: the day's attendance per employee (card no) and clock date.
+-- Times, notations, late-in and early-out are kept as the console passes them
+-- (short times like "9:20 AM", "hh:mm" and whole minutes).
+CREATE TABLE IF NOT EXISTS TA_Tbl_ProcessedData (
+    Employee_Code_Id VARCHAR(50) NOT NULL,
+    Date DATE NOT NULL,                     -- the clock date
+    Shift_Id INT NOT NULL,                  -- -1: weekly off
+    InTime VARCHAR(20) NULL,                -- first In
+    OutTime VARCHAR(20) NULL,               -- last Out
+    Attendance VARCHAR(20) NULL,
+    InNotation VARCHAR(5) NULL,             -- "A" raw, "M" manual
+    OutNotation VARCHAR(5) NULL,
+    LateIn VARCHAR(10) NULL,
+    LateInMins DOUBLE NULL,
+    EarlyOut VARCHAR(10) NULL,
+    EarlyOutMins DOUBLE NULL,
+    ClockAddress VARCHAR(500) NULL,
+    Process_Flag TINYINT(1) NOT NULL DEFAULT 1, -- 1: the day is to be processed again
+    PRIMARY KEY (Employee_Code_Id, Date)
+) $$
+
+-- #32: 1 when the date is a holiday, else 0.
+DROP PROCEDURE IF EXISTS Proc_TA_CheckForHolidayForCollect $$
+CREATE PROCEDURE Proc_TA_CheckForHolidayForCollect(IN dtmDate DATETIME)
+BEGIN
+    SELECT IF(EXISTS(SELECT 1 FROM TA_Tbl_Holiday h WHERE h.Holiday_Date = DATE(dtmDate)), 1, 0) AS Holiday;
+END $$
+
+-- #33: the employee's permission on the date.
+DROP PROCEDURE IF EXISTS Proc_Ta_GettingPermissionDetailsForService $$
+CREATE PROCEDURE Proc_Ta_GettingPermissionDetailsForService(IN inEmployee_Code_Id VARCHAR(50), IN dtmDate DATETIME)
+BEGIN
+    SELECT p.Permission_Id, p.Permission_FromTime, p.Permission_ToTime
+    FROM TA_Tbl_Permission p
+    WHERE p.SwipeCardNo = inEmployee_Code_Id AND p.Permission_Date = DATE(dtmDate)
+    ORDER BY p.Permission_FromTime;
+END $$
+
+-- #34: the employee's leave on the date.
+DROP PROCEDURE IF EXISTS Proc_Ta_SelectLeaveDetailsForService $$
+CREATE PROCEDURE Proc_Ta_SelectLeaveDetailsForService(IN inEmployee_Code_Id VARCHAR(50), IN dtmDate DATETIME)
+BEGIN
+    SELECT l.Leave_Id, l.Leave_Date, l.Leave_SessionFrom
+    FROM TA_Tbl_Leave l
+    WHERE l.SwipeCardNo = inEmployee_Code_Id AND l.Leave_Date = DATE(dtmDate);
+END $$
+
+-- #35: a row when the permission period holds the shift's start (In) or end (Out),
+-- given as "<clock date> <time>".
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingPermissionAvailedDuringShiftStartTime $$
+CREATE PROCEDURE Proc_TA_CheckingPermissionAvailedDuringShiftStartTime(IN gintShiftId INT, IN Shift_StartTime VARCHAR(100),
+    IN Permission_FromTime VARCHAR(50), IN Permission_ToTime VARCHAR(50))
+BEGIN
+    SELECT gintShiftId AS Shift_Id
+    FROM DUAL
+    WHERE TIME(fn_TA_DateTime(Shift_StartTime)) BETWEEN fn_TA_Time(Permission_FromTime) AND fn_TA_Time(Permission_ToTime);
+END $$
+
+-- #36: the employee's first In on the clock date, as a date and time.
+DROP PROCEDURE IF EXISTS Proc_Ta_GetFirstInDetailsForService $$
+CREATE PROCEDURE Proc_Ta_GetFirstInDetailsForService(IN inSwipeCardNo VARCHAR(50), IN inDate VARCHAR(50))
+BEGIN
+    SELECT MIN(TIMESTAMP(c.Clk_InDate, c.Clk_InTime)) AS FirstIn
+    FROM TA_Tbl_ClockDetails c
+    WHERE c.Clk_EmpId = inSwipeCardNo AND c.Clk_Date = fn_TA_Date(inDate)
+      AND c.Clk_InDate IS NOT NULL AND c.Clk_InTime IS NOT NULL;
+END $$
+
+-- #37: the employee's last Out on the clock date, as a date and time.
+DROP PROCEDURE IF EXISTS Proc_Ta_GetLastOutForService $$
+CREATE PROCEDURE Proc_Ta_GetLastOutForService(IN Employeecode VARCHAR(50), IN Date VARCHAR(50))
+BEGIN
+    SELECT MAX(TIMESTAMP(c.Clk_OutDate, c.Clk_OutTime)) AS LastOut
+    FROM TA_Tbl_ClockDetails c
+    WHERE c.Clk_EmpId = Employeecode AND c.Clk_Date = fn_TA_Date(Date)
+      AND c.Clk_OutDate IS NOT NULL AND c.Clk_OutTime IS NOT NULL;
+END $$
+
+-- #38: the employee's processed-data row for the clock date (Datafrom "I"/"O": the side being written).
+DROP PROCEDURE IF EXISTS Proc_TA_CheckingDataAlreadyExistsInProcessedData $$
+CREATE PROCEDURE Proc_TA_CheckingDataAlreadyExistsInProcessedData(IN Clk_EmpId VARCHAR(50), IN ClockDate VARCHAR(50), IN Datafrom VARCHAR(2))
+BEGIN
+    SELECT p.Employee_Code_Id, p.Date, p.Shift_Id, p.InTime, p.OutTime, p.Attendance, p.InNotation, p.OutNotation,
+           p.LateIn, p.LateInMins, p.EarlyOut, p.EarlyOutMins, p.ClockAddress
+    FROM TA_Tbl_ProcessedData p
+    WHERE p.Employee_Code_Id = Clk_EmpId AND p.Date = fn_TA_Date(ClockDate);
+END $$
+
+-- #39: writes the In ("I" insert, "UI" update) or the Out ("IO"/"O" insert, "UO" update)
+-- of the day's row; for the Out, Intime, InNotation, LateIn and LateInMins carry
+-- the out time, out notation and early-out. "U": the time is unchanged, nothing to write.
+DROP PROCEDURE IF EXISTS Proc_TA_InsertAndUpdateProcessedData $$
+CREATE PROCEDURE Proc_TA_InsertAndUpdateProcessedData(IN Employee_Code_Id VARCHAR(50), IN Date VARCHAR(50), IN Shift_Id INT,
+    IN Intime VARCHAR(20), IN Attendance VARCHAR(20), IN InNotation VARCHAR(5), IN LateIn VARCHAR(10), IN LateInMins DOUBLE,
+    IN Type VARCHAR(2), IN ClockAddress VARCHAR(500))
+BEGIN
+    IF Type = 'I' THEN
+        INSERT INTO TA_Tbl_ProcessedData (Employee_Code_Id, Date, Shift_Id, InTime, Attendance, InNotation, LateIn, LateInMins, ClockAddress)
+        VALUES (Employee_Code_Id, fn_TA_Date(Date), Shift_Id, Intime, Attendance, InNotation, LateIn, LateInMins, ClockAddress);
+    ELSEIF Type IN ('IO', 'O') THEN
+        INSERT INTO TA_Tbl_ProcessedData (Employee_Code_Id, Date, Shift_Id, OutTime, Attendance, OutNotation, EarlyOut, EarlyOutMins, ClockAddress)
+        VALUES (Employee_Code_Id, fn_TA_Date(Date), Shift_Id, Intime, Attendance, InNotation, LateIn, LateInMins, ClockAddress);
+    ELSEIF Type = 'UI' THEN
+        UPDATE TA_Tbl_ProcessedData p
+        SET p.Shift_Id = Shift_Id, p.InTime = Intime, p.Attendance = Attendance, p.InNotation = InNotation,
+            p.LateIn = LateIn, p.LateInMins = LateInMins, p.ClockAddress = ClockAddress
+        WHERE p.Employee_Code_Id = Employee_Code_Id AND p.Date = fn_TA_Date(Date);
+    ELSEIF Type = 'UO' THEN
+        UPDATE TA_Tbl_ProcessedData p
+        SET p.Shift_Id = Shift_Id, p.OutTime = Intime, p.Attendance = Attendance, p.OutNotation = InNotation,
+            p.EarlyOut = LateIn, p.EarlyOutMins = LateInMins, p.ClockAddress = ClockAddress
+        WHERE p.Employee_Code_Id = Employee_Code_Id AND p.Date = fn_TA_Date(Date);
+    END IF;
+END $$
+
+-- #40: marks the employee's days from the day before the clock date to the day after
+-- to be processed again.
+DROP PROCEDURE IF EXISTS Proc_TA_UpdateProcessflag $$
+CREATE PROCEDURE Proc_TA_UpdateProcessflag(IN inClk_EmpId VARCHAR(50), IN inClockDate VARCHAR(50))
+BEGIN
+    UPDATE TA_Tbl_ProcessedData p
+    SET p.Process_Flag = 1
+    WHERE p.Employee_Code_Id = inClk_EmpId
+      AND p.Date BETWEEN fn_TA_Date(inClockDate) - INTERVAL 1 DAY AND fn_TA_Date(inClockDate) + INTERVAL 1 DAY;
+END $$
 -- ================================================================ end of issue 5
 
 -- ================================================================ manual time entries (issue 6)
