@@ -101,6 +101,19 @@ namespace TimeCheck.Tests
             }
         }
 
+        [Fact]
+        public void ADeviceDatabaseThatCannotBeReachedDoesNotStopPunchProcessing()
+        {
+            Configure("Other", "ConnectionString, TableName, MDB_DateTimeBit, MDB_DateTime, strSQL",
+                "'Server=127.0.0.1;Port=1;Database=none;Uid=timecheck;Pwd=timecheck', 'reportstable', 1, 'LogDate', 'select nIndex from reportstable'");
+            TestDatabase.Execute("INSERT INTO TA_Tbl_Clk_RawData (Clk_CardId, Clk_DeviceId, Clk_Date, Clk_Time, Clk_Type) VALUES ('100', 'R9', '1/15/2024', '8:00:00 AM', '0')");
+
+            ConsoleRun run = TestDatabase.RunConsole();
+
+            Assert.Equal(new object[] { 1, 2 }, TestDatabase.Query("SELECT Clk_Flag, ReasonId FROM TA_Tbl_Clk_RawData").Rows[0].ItemArray);  // undefined terminal
+            Assert.Contains("function : CollectMDBRawData(); TerminalID : ", run.EventLog);
+        }
+
         static int Hex(int high, int middle, int low)
         {
             return (high << 16) | (middle << 8) | low;

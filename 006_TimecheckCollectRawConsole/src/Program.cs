@@ -34,10 +34,17 @@ namespace TimecheckCollectRawConsole
                 foreach (DataRow dr in objTerminalDataTypes.Rows)
                 {
                     string strFileType = Convert.ToString(dr["FileType"]);
-                    if (strFileType == "Fixed Length" || strFileType == "Delimiter")
-                        objProgram.CollectTextFileRawData(Convert.ToInt32(dr["TerminalDataType_Id"]), strFileType, Convert.ToString(dr["BrandName"]));
-                    else if (strFileType == "MDB")
-                        objProgram.CollectMDBRawData(Convert.ToInt32(dr["TerminalDataType_Id"]), strFileType, Convert.ToString(dr["BrandName"]));
+                    try
+                    {
+                        if (strFileType == "Fixed Length" || strFileType == "Delimiter")
+                            objProgram.CollectTextFileRawData(Convert.ToInt32(dr["TerminalDataType_Id"]), strFileType, Convert.ToString(dr["BrandName"]));
+                        else if (strFileType == "MDB")
+                            objProgram.CollectMDBRawData(Convert.ToInt32(dr["TerminalDataType_Id"]), strFileType, Convert.ToString(dr["BrandName"]));
+                    }
+                    catch (Exception)
+                    {
+                        // the collection has written its error to the event log; the run goes on
+                    }
                 }
 
                 objProgram.getIrisDeviceLogs(0);
