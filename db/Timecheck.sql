@@ -1023,4 +1023,40 @@ BEGIN
     FROM TA_Tbl_Employee e WHERE e.Employee_Id = Employee_Id;
 END $$
 
+-- cls_Common.GetAbsentList (ReportViewer.aspx): the employees of the level and of the levels below it
+-- who were absent (no processed-data row) on at least ContAbsentDays (0 counts as 1) consecutive working
+-- days between the two dates, one row a run of such days. A working day has a shift allocated that is
+-- not a weekly off and is neither a holiday nor a day of the employee's leave. A run skips weekly offs
+-- and days without a shift; a holiday or a leave breaks it.
+DROP PROCEDURE IF EXISTS Proc_TA_GetAbsentList $$
+CREATE PROCEDURE Proc_TA_GetAbsentList(IN ParentLevelID INT, IN FromDate DATE, IN ToDate DATE, IN ContAbsentDays INT)
+BEGIN
+    WITH RECURSIVE Levels (Id) AS (
+        SELECT ParentLevelID
+        UNION
+        SELECT l.Id FROM TA_Tbl_OrganisationLevel l JOIN Levels ON l.ParentId = Levels.Id
+    ),
+    ShiftDays AS (
+        SELECT e.Employee_Id, e.Employee_Code, e.Employee_Name, e.SwipeCardNo, a.Shift_Date,
+               ROW_NUMBER() OVER (PARTITION BY e.Employee_Id ORDER BY a.Shift_Date) AS DayNo,
+               NOT EXISTS (SELECT 1 FROM TA_Tbl_ProcessedData p WHERE p.Employee_Code_Id = e.SwipeCardNo AND p.Date = a.Shift_Date)
+               AND NOT EXISTS (SELECT 1 FROM TA_Tbl_Holiday h WHERE h.Holiday_Date = a.Shift_Date)
+               AND NOT EXISTS (SELECT 1 FROM TA_Tbl_Leave lv WHERE lv.SwipeCardNo = e.SwipeCardNo AND lv.Leave_Date = a.Shift_Date) AS IsAbsent
+        FROM TA_Tbl_Employee e
+        JOIN Levels ON Levels.Id = e.Level_Id
+        JOIN TA_Tbl_ShiftAllocation a ON a.SwipeCardNo = e.SwipeCardNo
+        WHERE a.Shift_Date BETWEEN FromDate AND ToDate AND a.Shift_Id <> -1
+    ),
+    AbsentDays AS (
+        SELECT d.*, d.DayNo - ROW_NUMBER() OVER (PARTITION BY d.Employee_Id ORDER BY d.Shift_Date) AS RunNo
+        FROM ShiftDays d
+        WHERE d.IsAbsent
+    )
+    SELECT Employee_Code, Employee_Name, SwipeCardNo, MIN(Shift_Date) AS AbsentFrom, MAX(Shift_Date) AS AbsentTo, COUNT(*) AS NoOfDays
+    FROM AbsentDays
+    GROUP BY Employee_Id, Employee_Code, Employee_Name, SwipeCardNo, RunNo
+    HAVING COUNT(*) >= GREATEST(ContAbsentDays, 1)
+    ORDER BY Employee_Code, AbsentFrom;
+END $$
+
 DELIMITER ;

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -57,9 +58,9 @@ namespace TimeCheck.Tests
             }
         }
 
-        void SignIn(object empAutoId)
+        void SignIn(object empAutoId, string culture = "en-US")
         {
-            Get("stubs/SignIn.aspx?selectedculture=en-US&Session_ActiveLanguage=Resources.English&EmpAutoID=" + empAutoId);
+            Get("stubs/SignIn.aspx?selectedculture=" + culture + "&Session_ActiveLanguage=Resources.English&EmpAutoID=" + empAutoId);
         }
 
         [Fact]
@@ -76,6 +77,37 @@ namespace TimeCheck.Tests
             Assert.Contains("id=\"rptViewer\" data-printmode=\"ActiveX\"", other);
             Assert.Contains("id=\"btnFirst\"", other);
             Assert.Contains("id=\"lbltotal\"", other);
+        }
+
+        [Fact]
+        public void ReportViewerListsTheEmployeesAbsentOnContAbsentDaysConsecutiveWorkingDaysAtTheLevelAndBelow()
+        {
+            TestDatabase.Reset();
+            TestDatabase.Execute(@"
+                INSERT INTO TA_Tbl_OrganisationLevel (Id, ParentId, LevelName) VALUES (21, 0, 'Company'), (22, 21, 'Plant'), (23, 0, 'Other company');
+                INSERT INTO TA_Tbl_Employee (Employee_Code, Employee_Name, SwipeCardNo, Level_Id) VALUES
+                    ('E1', 'Asha', '1001', 21), ('E2', 'Bala', '1002', 22), ('E3', 'Chitra', '1003', 21),
+                    ('E4', 'Devi', '1004', 21), ('E5', 'Ezhil', '1005', 21), ('E6', 'Farah', '1006', 23);
+                INSERT INTO TA_Tbl_ShiftAllocation SELECT SwipeCardNo, '2025-03-02' + INTERVAL seq DAY, IF(seq = 6, -1, 1) FROM TA_Tbl_Employee, seq_1_to_10;
+                INSERT INTO TA_Tbl_ProcessedData (Employee_Code_Id, Date, Shift_Id) SELECT SwipeCardNo, Shift_Date, Shift_Id FROM TA_Tbl_ShiftAllocation;
+                INSERT INTO TA_Tbl_Holiday (Holiday_Date) VALUES ('2025-03-10');
+                INSERT INTO TA_Tbl_Leave (SwipeCardNo, Leave_Date, Leave_SessionFrom) VALUES ('1004', '2025-03-04', 'Full day');");
+            // Absent: E1 on the 3rd to the 5th; E2 (a sub-level) on the 6th and 7th, the weekly off of the 8th, the 9th;
+            // E3 on two days; E4 and E5 on three, broken by a leave and by the holiday; E6 (another level) on three.
+            TestDatabase.Execute(@"DELETE FROM TA_Tbl_ProcessedData WHERE (Employee_Code_Id, DAY(Date)) IN (
+                ('1001', 3), ('1001', 4), ('1001', 5), ('1002', 6), ('1002', 7), ('1002', 8), ('1002', 9), ('1003', 3), ('1003', 4),
+                ('1004', 3), ('1004', 4), ('1004', 5), ('1004', 6), ('1005', 9), ('1005', 10), ('1005', 11), ('1005', 12), ('1006', 3), ('1006', 4), ('1006', 5))");
+            SignIn(1, "en-GB");
+
+            string report = Get("001_part/src/ReportViewer.aspx?ReportName=AbsentList&rptType=2&ParentLevelID=21&HeaderVar1=01/03/2025&HeaderVar2=31/03/2025&ContAbsentDays=3");
+            string display = Get("001_part/src/ReportViewer.aspx?ReportName=AbsentListDisplay");
+
+            foreach (string page in new[] { report, display })
+            {
+                MatchCollection rows = Regex.Matches(page, "<tr>\\s*<td>(E\\d)</td>(?:\\s*<td>[^<]*</td>){4}\\s*<td>(\\d+)</td>");
+                Assert.Equal(new[] { "E1=3", "E2=3" }, rows.Cast<Match>().Select(row => row.Groups[1].Value + "=" + row.Groups[2].Value));
+                Assert.Contains("<span id=\"lbltotal\">2</span>", page);
+            }
         }
 
         [Fact]

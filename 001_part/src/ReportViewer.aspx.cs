@@ -233,6 +233,11 @@ public partial class Reports_ReportViewer : BasePage
 
     private void ShowAbsentListDisplay()
     {
+        CultureInfo ciSession = new CultureInfo((string)Session["selectedculture"]);
+        this.dtSource = new cls_Common().GetAbsentList(Convert.ToInt32(Session["PayCodeSelect"]), DateTime.Parse((string)Session["FromDateSelect"], ciSession),
+            DateTime.Parse((string)Session["ToDateSelect"], ciSession), Convert.ToInt32(Session["ContAbaentDaysSelect"]));
+        this.rptViewer.ReportSource = this.dtSource;
+        this.lbltotal.Text = this.dtSource.Rows.Count.ToString();
     }
 
     private void ShowEmployeeSwipeData()

@@ -9,12 +9,14 @@ using MySql.Data.MySqlClient;
 /// </summary>
 public class cls_Common
 {
-    public static DataSet GettingDatasetUsingParameter(string strProcedureName, string strParameterName, object objValue)
+    /// <param name="objNamesAndValues">each parameter's name followed by its value</param>
+    public static DataSet GettingDatasetUsingParameter(string strProcedureName, params object[] objNamesAndValues)
     {
         DataSet ds = new DataSet();
         MySqlDataAdapter objAdapter = new MySqlDataAdapter(strProcedureName, ConfigurationManager.ConnectionStrings["Timecheck"].ConnectionString);
         objAdapter.SelectCommand.CommandType = CommandType.StoredProcedure;
-        objAdapter.SelectCommand.Parameters.AddWithValue(strParameterName, objValue);
+        for (int i = 0; i < objNamesAndValues.Length; i += 2)
+            objAdapter.SelectCommand.Parameters.AddWithValue((string)objNamesAndValues[i], objNamesAndValues[i + 1]);
         objAdapter.Fill(ds);
         return ds;
     }
@@ -22,6 +24,11 @@ public class cls_Common
     public DataSet GetOrgLevel_FromLevelID(int Level_Id)
     {
         return GettingDatasetUsingParameter("Proc_TA_GetOrgLevel_FromLevelID", "Level_Id", Level_Id);
+    }
+
+    public DataTable GetAbsentList(int ParentLevelID, DateTime FromDate, DateTime ToDate, int ContAbsentDays)
+    {
+        return GettingDatasetUsingParameter("Proc_TA_GetAbsentList", "ParentLevelID", ParentLevelID, "FromDate", FromDate, "ToDate", ToDate, "ContAbsentDays", ContAbsentDays).Tables[0];
     }
 
     public void menu(string strMenu, string strSubMenu)
