@@ -55,7 +55,7 @@ CREATE TABLE IF NOT EXISTS TA_Tbl_TerminalDataType (
     Delimiter_NoOfFields VARCHAR(5) NULL,
     Delimiter_Delimiter VARCHAR(5) NULL,
     Delimiter_StringEnclosedBy VARCHAR(5) NULL,
-    Delimiter_ReaderNo VARCHAR(10) NULL,    -- "Field3": the 6th character is the field number
+    Delimiter_ReaderNo VARCHAR(10) NULL,    -- "Field3": the field number follows "Field"
     Delimiter_CardNo VARCHAR(10) NULL,
     Delimiter_DateTimeBit TINYINT(1) NULL,
     Delimiter_DateTime VARCHAR(10) NULL,
@@ -932,13 +932,17 @@ BEGIN
     WHERE t.TerminalDataType_Id = TerminalDataTypeId AND t.FileType = FileType;
 END $$
 
--- #46: a collected punch, stored as received and not yet processed.
+-- #46: a collected punch, stored as received and not yet processed; a punch stored before is not stored
+-- again (text files without a backup type stay in their folder and are read again on every run).
+CREATE INDEX IF NOT EXISTS IX_TA_Tbl_Clk_RawData_Clk_CardId ON TA_Tbl_Clk_RawData (Clk_CardId) $$
 DROP PROCEDURE IF EXISTS Proc_TA_InsertRawDataDetails $$
 CREATE PROCEDURE Proc_TA_InsertRawDataDetails(IN CLK_CARDID VARCHAR(50), IN CLK_DEVICEID VARCHAR(50), IN CLK_DATE VARCHAR(50),
                                               IN CLK_TIME VARCHAR(50), IN CLK_TYPE VARCHAR(20))
 BEGIN
     INSERT INTO TA_Tbl_Clk_RawData (Clk_CardId, Clk_DeviceId, Clk_Date, Clk_Time, Clk_Type, Clk_Flag, Clk_Process)
-    VALUES (CLK_CARDID, CLK_DEVICEID, CLK_DATE, CLK_TIME, CLK_TYPE, 0, 0);
+    SELECT CLK_CARDID, CLK_DEVICEID, CLK_DATE, CLK_TIME, CLK_TYPE, 0, 0 FROM DUAL
+    WHERE NOT EXISTS (SELECT 1 FROM TA_Tbl_Clk_RawData r WHERE r.Clk_CardId = CLK_CARDID AND r.Clk_DeviceId = CLK_DEVICEID
+                      AND r.Clk_Date = CLK_DATE AND r.Clk_Time = CLK_TIME AND r.Clk_Type = CLK_TYPE);
 END $$
 
 -- #47: the last log id collected from a device log table (no row: none yet).

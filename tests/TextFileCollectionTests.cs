@@ -89,6 +89,26 @@ namespace TimeCheck.Tests
             Assert.Contains("DateConvertion", run.EventLog);
         }
 
+        [Fact]
+        public void WithoutABackupTypeFilesStayInTheirFoldersAndTheirPunchesAreStoredOnce()
+        {
+            string source = Folder("delimiter");
+            // The card field is not enclosed; the time is written on the 24-hour clock.
+            TestDatabase.Execute("INSERT INTO TA_Tbl_TerminalDataType (FileType, BrandName, File_SourcePath, " +
+                "Delimiter_Delimiter, Delimiter_StringEnclosedBy, Delimiter_TransactionIdentifier, Delimiter_CardNo, Delimiter_ReaderNo, " +
+                "Delimiter_DateTimeBit, Delimiter_DateTime, DateTimeFormat, Delimiter_Type, TransactionIdentifierBit, TransactionIdentifierValue) " +
+                "VALUES ('Delimiter', 'Text', '" + source + "', ',', '\"', 'Field1', 'Field2', 'Field3', 1, 'Field4', 'dd/MM/yyyy HH:mm:ss', 'Field5', 1, '01')");
+            File.WriteAllLines(Path.Combine(source, "c.csv"), new[] { "\"01\",00001234,\"201\",\"31/01/2024 17:30:00\",\"02\"" });
+            File.WriteAllLines(Path.Combine(Folder("delimiter/sub"), "d.csv"), new[] { "\"01\",00004321,\"202\",\"01/02/2024 07:15:00\",\"01\"" });
+
+            ConsoleRun first = TestDatabase.RunConsole();
+            ConsoleRun second = TestDatabase.RunConsole();
+
+            Assert.Equal("", first.EventLog + second.EventLog);
+            Assert.Equal(new[] { "00001234|201|2024-01-31|17:30:00|02", "00004321|202|2024-02-01|07:15:00|01" }, RawPunches());
+            Assert.True(File.Exists(Path.Combine(source, "c.csv")) && File.Exists(Path.Combine(source, "sub", "d.csv")));
+        }
+
         internal static string[] RawPunches()
         {
             return TestDatabase.Query("SELECT CONCAT_WS('|', Clk_CardId, Clk_DeviceId, fn_TA_Date(Clk_Date), fn_TA_Time(Clk_Time), Clk_Type) FROM TA_Tbl_Clk_RawData")

@@ -185,7 +185,7 @@ namespace TimecheckCollectRawConsole
                 int iStartHourIndex = -2;
                 int iHourLength = 0;
                 string strHour = "00";
-                int indexHH = Format.IndexOf("hh");
+                int indexHH = Format.IndexOf("hh", StringComparison.OrdinalIgnoreCase);
                 if (indexHH >= 0)
                 {
                     iStartHourIndex = indexHH;
@@ -326,8 +326,8 @@ namespace TimecheckCollectRawConsole
                 ProcessDirectories(subDirectoryInfo, (inDirectoryLevel + 1), inFiletype, inBackupSourcePath, inBackupType);
             }
 
-            //Remove the sub directories
-            if (inDirectoryLevel > 0)
+            //Remove the sub directories, whose files were moved to the backup folder
+            if (inDirectoryLevel > 0 && (inBackupType == "MF" || inBackupType == "SF"))
             {
                 inDirectoryInfo.Delete();
             }
@@ -382,10 +382,11 @@ namespace TimecheckCollectRawConsole
             foreach (FileInfo Files in fileInfo)
             {
                 gstrDataOutFile = Path.Combine(Files.DirectoryName.ToString(), Files.ToString());
+                System.IO.TextReader readFile = null;
                 try
                 {
                     //Pass the filepath and filename to the StreamReader constructor
-                    System.IO.TextReader readFile = new StreamReader(gstrDataOutFile);
+                    readFile = new StreamReader(gstrDataOutFile);
 
                     while ((strStart = readFile.ReadLine()) != null)
                     {
@@ -494,12 +495,12 @@ namespace TimecheckCollectRawConsole
                                     if (drDelimiter["Delimiter_ReaderNo"] != System.DBNull.Value)
                                     {
                                         strDelimiter_ReaderNo = Convert.ToString(drDelimiter["Delimiter_ReaderNo"]);
-                                        readerNo = int.Parse(strDelimiter_ReaderNo.Substring(5, 1));
+                                        readerNo = int.Parse(strDelimiter_ReaderNo.Substring(5));
                                     }
                                     if (drDelimiter["Delimiter_CardNo"] != System.DBNull.Value)
                                     {
                                         strDelimiter_CardNo = Convert.ToString(drDelimiter["Delimiter_CardNo"]);
-                                        cardNo = int.Parse(strDelimiter_CardNo.Substring(5, 1));
+                                        cardNo = int.Parse(strDelimiter_CardNo.Substring(5));
                                     }
                                     if (drDelimiter["Delimiter_DateTimeBit"] != System.DBNull.Value)
                                     {
@@ -508,7 +509,7 @@ namespace TimecheckCollectRawConsole
                                             if (drDelimiter["Delimiter_DateTime"] != System.DBNull.Value)
                                             {
                                                 string strDelimiater_DateTime = Convert.ToString(drDelimiter["Delimiter_DateTime"]);
-                                                dateTimeInterval = int.Parse(strDelimiater_DateTime.Substring(5, 1));
+                                                dateTimeInterval = int.Parse(strDelimiater_DateTime.Substring(5));
                                             }
                                         }
                                         else if (Convert.ToString(drDelimiter["Delimiter_DateTimeBit"]) == "False")
@@ -517,24 +518,24 @@ namespace TimecheckCollectRawConsole
                                             {
 
                                                 string strDelimiater_Date = Convert.ToString(drDelimiter["Delimiter_Date"]);
-                                                dateinterval = int.Parse(strDelimiater_Date.Substring(5, 1));
+                                                dateinterval = int.Parse(strDelimiater_Date.Substring(5));
                                             }
                                             if (drDelimiter["Delimiter_Time"] != System.DBNull.Value)
                                             {
                                                 string strDelimiater_Time = Convert.ToString(drDelimiter["Delimiter_Time"]);
-                                                timeinterval = int.Parse(strDelimiater_Time.Substring(5, 1));
+                                                timeinterval = int.Parse(strDelimiater_Time.Substring(5));
                                             }
                                         }
                                     }
                                     if (drDelimiter["Delimiter_Type"] != System.DBNull.Value)
                                     {
                                         string strDelimiater_Type = Convert.ToString(drDelimiter["Delimiter_Type"]);
-                                        typeindex = int.Parse(strDelimiater_Type.Substring(5, 1));
+                                        typeindex = int.Parse(strDelimiater_Type.Substring(5));
                                     }
                                     if (drDelimiter["Delimiter_TransactionIdentifier"] != System.DBNull.Value)
                                     {
                                         string strDelimiater_TransactionIdentifier = Convert.ToString(drDelimiter["Delimiter_TransactionIdentifier"]);
-                                        transactionIdentifier = int.Parse(strDelimiater_TransactionIdentifier.Substring(5, 1));
+                                        transactionIdentifier = int.Parse(strDelimiater_TransactionIdentifier.Substring(5));
                                     }
                                     string status = "Y";
 
@@ -547,7 +548,7 @@ namespace TimecheckCollectRawConsole
                                             for (int i = 0; i <= strSplit.Length - 1; i++)
                                             {
                                                 string[] splitename = strSplit[i].Split(new char[] { splitString });
-                                                text[i] = splitename[1];
+                                                text[i] = splitename.Length > 1 ? splitename[1] : strSplit[i];
                                             }
                                             strReaderNo = text[readerNo - 1];
                                             strCardNo = text[cardNo - 1];
@@ -656,6 +657,7 @@ namespace TimecheckCollectRawConsole
                 catch (Exception ex)
                 {
                     WriteErrorToEventLog("collectRawData", "Collect Data - TextFile : " + ex.ToString());
+                    if (readFile != null) readFile.Close();
                     throw ex;
                 }
             }
@@ -682,7 +684,8 @@ namespace TimecheckCollectRawConsole
                                               // To Get Port Number
             int portNo = -1;
 
-            int.TryParse(System.Configuration.ConfigurationSettings.AppSettings["Hanvon_Dev_Port"].ToString(), out portNo);
+            if (!int.TryParse(Convert.ToString(System.Configuration.ConfigurationSettings.AppSettings["Hanvon_Dev_Port"]), out portNo))
+                portNo = -1;
             if (portNo != -1)
             {
                 retVal = retVal.Insert(retVal.Length - 1, @" port_number = """ + portNo + @"""");
