@@ -55,7 +55,8 @@ namespace TimeCheck.Tests
                 OnDevice("CREATE TABLE " + table + " (DeviceLogId INT PRIMARY KEY, UserId VARCHAR(20), DeviceId VARCHAR(20), LogDate DATETIME)");
             OnDevice("INSERT INTO " + lastTable + " VALUES (1, '1001', '5', '" + day1 + " 07:00'), (2, '1001', '5', '" + day1 + " 07:30'), " +
                 "(3, '1001', '5', '" + day1 + " 08:05'), (4, '1002', '6', '" + day1 + " 17:40')");
-            OnDevice("INSERT INTO " + thisTable + " VALUES (1, '1001', '5', '" + day2 + " 09:00'), (2, '1003', '6', '" + day2 + " 18:15')");
+            // A row without a date and time stores nothing.
+            OnDevice("INSERT INTO " + thisTable + " VALUES (1, '1001', '5', '" + day2 + " 09:00'), (2, '1003', '6', '" + day2 + " 18:15'), (3, '1004', '6', NULL)");
             TestDatabase.Execute("INSERT INTO TA_Tbl_DeviceLogTableDetails VALUES ('" + lastTable + "', 2)");
             Configure("ESSL", "ConnectionString, TableName, MDB_ReaderNo, MDB_CardNo, MDB_DateTimeBit, MDB_DateTime, RDBMS_DateTimeBit, RDBMS_MDB_Flag, strSQL",
                 "'" + deviceConnectionString + "', 'DeviceLogs_', 'DeviceId', 'UserId', 1, 'LogDate', 1, 'DeviceLogId', " +
@@ -68,13 +69,13 @@ namespace TimeCheck.Tests
             TestDatabase.RunConsole();
 
             Assert.Equal(expected, TextFileCollectionTests.RawPunches());
-            Assert.Equal(lastTable + "=4," + thisTable + "=2", LastLogIds());
+            Assert.Equal(lastTable + "=4," + thisTable + "=3", LastLogIds());
 
             // A run that finds no new rows collects nothing again and keeps the last log ids.
             TestDatabase.RunConsole();
 
             Assert.Equal(expected, TextFileCollectionTests.RawPunches());
-            Assert.Equal(lastTable + "=4," + thisTable + "=2", LastLogIds());
+            Assert.Equal(lastTable + "=4," + thisTable + "=3", LastLogIds());
         }
 
         [Fact]
@@ -99,6 +100,20 @@ namespace TimeCheck.Tests
                 connection.Open();
                 Assert.Equal("1,2,3", Convert.ToString(new MySqlCommand("SELECT GROUP_CONCAT(nIndex ORDER BY nIndex) FROM reportstable WHERE Flag = 1", connection).ExecuteScalar()));
             }
+        }
+
+        [Fact]
+        public void OtherBrandStoresNothingForARowWithoutADateTime()
+        {
+            OnDevice("CREATE TABLE reportstable (nIndex INT PRIMARY KEY, CardNo VARCHAR(20), ReaderNo VARCHAR(20), PunchType VARCHAR(5), LogTime DATETIME NULL, Flag INT NOT NULL DEFAULT 0)");
+            OnDevice("INSERT INTO reportstable VALUES (1, '1001', '7', '0', '2024-01-31 08:05:00', 0), (2, '1002', '7', '1', NULL, 0)");
+            Configure("Other", "ConnectionString, TableName, MDB_ReaderNo, MDB_CardNo, MDB_DateTimeBit, MDB_DateTime, MDB_Type, strSQL, strSQLUpdate",
+                "'" + deviceConnectionString + "', 'reportstable', 'ReaderNo', 'CardNo', 1, 'LogTime', 'PunchType', " +
+                "'select nIndex, CardNo, ReaderNo, PunchType, LogTime from reportstable where Flag = 0 order by nIndex', 'update reportstable set Flag = 1 where nIndex = '");
+
+            TestDatabase.RunConsole();
+
+            Assert.Equal(new[] { "1001|7|2024-01-31|08:05:00|0" }, TextFileCollectionTests.RawPunches());
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Configuration;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using MySql.Data.MySqlClient;
 using Xunit;
 
@@ -58,7 +59,8 @@ namespace TimeCheck.Tests
 
         /// <summary>
         /// Runs the console once, as the README starts it, and returns its exit code
-        /// and what it wrote to the event log.
+        /// and what it wrote to the event log. Its standard input stays open and gives no line,
+        /// as for a run that nobody attends: a step that waits for one does not end.
         /// </summary>
         public static ConsoleRun RunConsole(IDictionary<string, string> environment = null)
         {
@@ -77,14 +79,17 @@ namespace TimeCheck.Tests
 
             using (Process process = Process.Start(startInfo))
             {
+                Task<string> output = process.StandardOutput.ReadToEndAsync();
+                bool ended = process.WaitForExit(120000);
+                if (!ended)
+                    process.Kill();
+                Assert.True(ended, "the console did not end");
                 process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(120000), "the console did not end");
                 string eventLog = "";
                 if (Directory.Exists(eventLogFolder))
                     foreach (string file in Directory.GetFiles(eventLogFolder, "*.log", SearchOption.AllDirectories))
                         eventLog += File.ReadAllText(file) + "\n";
-                return new ConsoleRun { ExitCode = process.ExitCode, EventLog = eventLog, Output = output };
+                return new ConsoleRun { ExitCode = process.ExitCode, EventLog = eventLog, Output = output.Result };
             }
         }
     }

@@ -231,36 +231,29 @@ namespace TimecheckCollectRawConsole
                                     }
 
                                     Console.WriteLine("Final Table Name: " + tablename);
-                                    Console.ReadLine();
 
                                     if (tablenamequery != string.Empty)
                                     {
                                         Console.WriteLine("Connection String: " + (connectionString != string.Empty ? "(set)" : "(empty)"));
-                                        Console.ReadLine();
                                         // Checking whether the formed table name is valid or not
                                         objDatafunction.InitializeRDBMSConnection(connectionString);
                                         dtblTabName = objDatafunction.rdbmsExecuteQuery(tablenamequery + "'" + Convert.ToString(tablename) + "'", Convert.ToString(tablename));
                                         Console.WriteLine("Table Count : " + dtblTabName.Rows.Count);
-                                        Console.ReadLine();
                                         if (dtblTabName.Rows.Count > 0)
                                         {
                                             dataCollectionQueryForEssl = dataCollectionQuery.Replace("#Table_Name", tablename);
                                             dataCollectionQueryForEssl = dataCollectionQueryForEssl.Replace("#log_Number", logId.ToString());
 
                                             Console.WriteLine("dataCollectionQuery : " + dataCollectionQueryForEssl);
-                                            Console.ReadLine();
                                             dtblDatas = objDatafunction.rdbmsExecuteQuery(dataCollectionQueryForEssl, strTableName);
                                             Console.WriteLine("Table Count : " + dtblDatas.Rows.Count);
-                                            Console.ReadLine();
                                             Culture.DateTimeFormat.ShortTimePattern = "hh:mm tt";
                                             Culture.DateTimeFormat.LongTimePattern = "hh:mm tt";
                                             if (dtblDatas.Rows.Count > 0)
                                             {
                                                 Console.WriteLine("InsertLogToRawDataTable_WithOutPunchTypes Entered ");
-                                                Console.ReadLine();
                                                 InsertLogToRawDataTable_WithOutPunchTypes(dtblDatabaseDetails, dtblDatas, strReaderNo, strSwipeCardNo, strLogDateTime, "", "");
                                                 Console.WriteLine("InsertLogToRawDataTable_WithOutPunchTypes Crossed ");
-                                                Console.ReadLine();
                                                 if (strRDBMS_MDB_Flag != "" && strRDBMS_MDB_Flag != "NoFlag")
                                                     logioval = (int)dtblDatas.Compute("MAX(" + strRDBMS_MDB_Flag + ")", "");
                                             }
@@ -275,7 +268,7 @@ namespace TimecheckCollectRawConsole
                             catch (Exception exx)
                             {
                                 Console.WriteLine(exx);
-                                Console.ReadLine();
+                                throw;
                             }
 
                             break;
@@ -304,9 +297,9 @@ namespace TimecheckCollectRawConsole
                                             if (dr[strLogDateTime] != DBNull.Value && Convert.ToString(dr[strLogDateTime]) != string.Empty && Convert.ToString(dr[strLogDateTime]) != "0")
                                             {
                                                 logtime = DateTime.Parse(Convert.ToString(dr[strLogDateTime]), Culture);
+                                                strClock_Date = logtime.ToShortDateString();
+                                                strClock_Time = logtime.ToLongTimeString();
                                             }
-                                            strClock_Date = logtime.ToShortDateString();
-                                            strClock_Time = logtime.ToLongTimeString();
                                         }
                                         else if (Convert.ToString(dtblDatabaseDetails.Rows[0]["MDB_DateTimeBit"]) == "False")
                                         {

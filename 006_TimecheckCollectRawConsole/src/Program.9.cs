@@ -198,11 +198,9 @@ namespace TimecheckCollectRawConsole
                     m_clients.Remove(m_selectedDevice);
                 }
             }
-            Console.ReadLine();
             Client client = null;
             string srNo = initClient(ref client);
             Console.WriteLine("Serial Number:" + srNo);
-            Console.ReadLine();
             bool connectSuccessful = false;
             try
             {
@@ -220,28 +218,23 @@ namespace TimecheckCollectRawConsole
                 WriteErrorToEventLog("CollectRawData", "connectUmx()\r\n" + isne.Message);
             }
             Console.WriteLine("Connection Status:" + connectSuccessful);
-            Console.ReadLine();
 
             if (connectSuccessful)
             {
                 Console.WriteLine("Enter Connecting portion");
-                Console.ReadLine();
                 if (srNo == "")
                     srNo = client.GetConfigString("launcher.device.deviceinfo.deviceid");
                 Console.WriteLine("Serial Number:" + srNo);
-                Console.ReadLine();
                 m_clients.Add(m_selectedDevice, client);
             }
             else
                 if (forceConnect)
             {
                 Console.WriteLine("[Error] " + System.DateTime.Now + " Error forcing connection to device.");
-                Console.ReadLine();
             }
             else
             {
                 Console.WriteLine("[Info] " + System.DateTime.Now + " Device is already connected to another client.  Press Force Connect to steal the connection.");
-                Console.ReadLine();
                 connectUmx(true);
             }
         }
@@ -325,6 +318,8 @@ namespace TimecheckCollectRawConsole
                 swipeCardNo = string.Empty;
                 readerNo = string.Empty;
                 punchType = string.Empty;
+                logDate = string.Empty;
+                logTime = string.Empty;
                 if ((dr[strColReaderNo] != DBNull.Value) && (dr[strColCardNo] != DBNull.Value) && (dr[strColType] != DBNull.Value) &&
                                   (Convert.ToString(dr[strColReaderNo]) != string.Empty) && (Convert.ToString(dr[strColCardNo]) != string.Empty) &&
                                   (Convert.ToString(dr[strColType]) != string.Empty))
@@ -435,6 +430,8 @@ namespace TimecheckCollectRawConsole
                 swipeCardNo = string.Empty;
                 readerNo = string.Empty;
                 punchType = string.Empty;
+                logDate = string.Empty;
+                logTime = string.Empty;
                 if ((dr[strColReaderNo] != DBNull.Value) && (dr[strColCardNo] != DBNull.Value) &&
                                   (Convert.ToString(dr[strColReaderNo]) != string.Empty) && (Convert.ToString(dr[strColCardNo]) != string.Empty))
                 {
