@@ -186,12 +186,12 @@ namespace TimecheckCollectRawConsole
                                 if (Convert.ToDateTime(strdatetimeout) < Convert.ToDateTime(Convert.ToString(DateTime.Now)))
                                 {
                                     strOutdateold = Convert.ToString(dr["ManualTimeEntry_OutDate"]);
-                                    gintShiftId = GetShiftId(Convert.ToString(dr["SwipeCardNo"]), strOutdateold, Convert.ToString(dr["ManualTimeEntry_InTime"]));
+                                    gintShiftId = GetShiftId(Convert.ToString(dr["SwipeCardNo"]), strOutdateold, Convert.ToString(dr["ManualTimeEntry_OutTime"]));
                                     while (gintShiftId == -1)
                                     {
                                         TimeSpan t = new TimeSpan(-1, 0, 0, 0);
                                         strOutdateold = DateTime.Parse(strOutdateold, Culture).Add(t).ToShortDateString();
-                                        gintShiftId = GetShiftId(Convert.ToString(dr["SwipeCardNo"]), strOutdateold, Convert.ToString(dr["ManualTimeEntry_InTime"]));
+                                        gintShiftId = GetShiftId(Convert.ToString(dr["SwipeCardNo"]), strOutdateold, Convert.ToString(dr["ManualTimeEntry_OutTime"]));
                                     }
                                     if (gintShiftId != 0)
                                     {
@@ -199,7 +199,7 @@ namespace TimecheckCollectRawConsole
 
                                         //check whether the record already exists
                                         DataTable dtCheck = CheckingEmployeeRecordAvailedForParticularDate(Convert.ToString(dr["SwipeCardNo"]), Convert.ToString(dr["ManualTimeEntry_OutReaderID"]), Convert.ToString(dr["ManualTimeEntry_OutDate"]), Convert.ToString(dr["ManualTimeEntry_OutTime"]), "O");
-                                        if (dtCheck.Rows.Count == 0)
+                                        if (dtCheck.Rows.Count == 0 && dr["ManualTimeEntry_OutReaderID"] != DBNull.Value)
                                         {
                                             readerid = GetReaderId(int.Parse(Convert.ToString(dr["ManualTimeEntry_OutReaderID"])));
                                             if (readerid != string.Empty)
@@ -355,6 +355,7 @@ namespace TimecheckCollectRawConsole
             catch (Exception ex)
             {
                 WriteErrorToEventLog("collectRawData", "CheckingEmployeeRecordAvailedForParticularDate ; DeviceId : " + InReaderID + "; Type : " + type + "; Error : " + ex.ToString());
+                throw;
             }
 
             return Dtresult;
@@ -397,6 +398,7 @@ namespace TimecheckCollectRawConsole
             {
                
                 WriteErrorToEventLog("collectRawData", "GetPunchValue ; DeviceId : " + inClk_DeviceId + "; PunchType : " + inPunchType + "; Error : " + ex.ToString());
+                throw;
             }
             return strResult;
         }
