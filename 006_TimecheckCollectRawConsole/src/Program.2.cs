@@ -47,7 +47,7 @@ namespace TimecheckCollectRawConsole
                             {
                                 //Next Day Shift Available
                                 gstrPreviousShiftEndTime = inClk_Date + " " + Convert.ToString(dt.Rows[0]["Shift_EndTime"]);
-                                if (gstrPreviousShiftStartTime.Substring(9, 2) == "PM" && gstrPreviousShiftEndTime.Substring(9, 2) == "AM")
+                                if (gdtmPreviousShiftStartTime.Hour >= 12 && Convert.ToDateTime(gstrPreviousShiftEndTime, Culture).Hour < 12)
                                 {
                                     gdtmPreviousShiftEndTime = Convert.ToDateTime(gstrPreviousShiftEndTime, Culture).AddDays(1);
                                 }
@@ -182,7 +182,7 @@ namespace TimecheckCollectRawConsole
                             {
                                 //Next Day Shift Available
                                 gstrCurrentShiftEndTime = inClk_Date + " " + Convert.ToString(dt.Rows[0]["Shift_EndTime"]);
-                                if (gstrCurrentShiftStartTime.Substring(9, 2) == "PM" && gstrCurrentShiftEndTime.Substring(9, 2) == "AM")
+                                if (gdtmCurrentShiftStartTime.Hour >= 12 && Convert.ToDateTime(gstrCurrentShiftEndTime, Culture).Hour < 12)
                                 {
                                     gdtmCurrentShiftEndTime = Convert.ToDateTime(gstrCurrentShiftEndTime, Culture).AddDays(1);
                                 }
@@ -320,7 +320,7 @@ namespace TimecheckCollectRawConsole
                             {
                                 //Next Day Shift Available
                                 gstrNextShiftEndTime = inClk_Date + " " + Convert.ToString(dt.Rows[0]["Shift_EndTime"]);
-                                if (gstrNextShiftStartTime.Substring(9, 2) == "PM" && gstrNextShiftEndTime.Substring(9, 2) == "AM")
+                                if (gdtmNextShiftStartTime.Hour >= 12 && Convert.ToDateTime(gstrNextShiftEndTime, Culture).Hour < 12)
                                 {
                                     gdtmNextShiftEndTime = Convert.ToDateTime(gstrNextShiftEndTime, Culture).AddDays(1);
                                 }
