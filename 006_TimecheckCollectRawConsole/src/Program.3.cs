@@ -263,6 +263,7 @@ namespace TimecheckCollectRawConsole
             {
                 string fnName = "CollectRawData";
                 WriteErrorToEventLog(fnName, "GettingNonMappedData ; SwipeCardNo : " + inClk_EmpId + "; DeviceID : " + strInDeviceId + "; InDateTime : " + strOutDateTime + ";Error : " + ex.ToString());
+                throw;
             }
             return dt;
         }
@@ -318,6 +319,7 @@ namespace TimecheckCollectRawConsole
             {
                 string fnName = "CollectRawData";
                 WriteErrorToEventLog(fnName, "InsertInAndOutDetails(SwipeCardNo: " + inClk_EmpId + ";DeviceID: " + inClk_DeviceId + ";Date: " + inClk_Date + ";Time: " + inClk_Time + ";PunchType: " + inPunchType + "); Error : " + ex.ToString());
+                throw;
             }
         }
         public void InsertUpdateInDetails(string inClk_EmpId, string inClk_DeviceId, string inClk_Date, string inClk_Time, string inType, string inClk_Remarks, string inClk_User, string inClk_Status, string inOutDeviceId)
@@ -395,7 +397,7 @@ namespace TimecheckCollectRawConsole
             {
                 string fnName = "CollectRawData";
                 WriteErrorToEventLog(fnName, "CheckingDataAlreadyExists(Type:" + inClk_EmpId + ";SwipeCardNo:" + inClk_EmpId + ";DeviceID: " + strInDeviceId + ";Date: " + gstrClockDate + ";Time: " + strOutDateTime + ");Error : " + ex.ToString());
-
+                throw;
             }
             return dt;
         }

@@ -413,8 +413,8 @@ namespace TimecheckCollectRawConsole
 
                                     //Night shift starts in p.m. and ends on the next day
 
-                                    string strOverNight = intGracetowork_InTime.ToString("hh:mm:ss tt");
-                                    string strStarttime = dtmEndTime.ToString("hh:mm:ss tt");
+                                    string strOverNight = intGracetowork_InTime.ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
+                                    string strStarttime = dtmEndTime.ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
 
                                     if (strOverNight.Substring(9, 2) == "PM" && strStarttime.Substring(9, 2) == "AM")
                                     {
@@ -493,6 +493,7 @@ namespace TimecheckCollectRawConsole
                 string sProcess = "CollectRawData";
                 WriteErrorToEventLog(sProcess, "CheckPermissionAppliedorNot(SwipeCardNo: " + inEmployeeCodeId + ";Date: " + dtmDate +
                                     ");Error : " + ex.ToString());
+                throw;
             }
 
             return dtbl;
@@ -515,6 +516,7 @@ namespace TimecheckCollectRawConsole
                 string sProcess = "CollectRawData";
                 WriteErrorToEventLog(sProcess, "CheckLeaveAppliedorNot(SwipeCardNo: " + inEmployeeCodeId + ";Date: " + dtmDate +
                                     ");Error : " + ex.ToString());
+                throw;
             }
 
             return dtbl;
@@ -549,6 +551,7 @@ namespace TimecheckCollectRawConsole
                 string sProcess = "CollectRawData";
                 WriteErrorToEventLog(sProcess, "GetFirstIn(SwipeCardNo: " + inSwipeCardNo + ";Date: " + inDate +
                                     ");Error : " + ex.ToString());
+                throw;
             }
 
             return strFirstIn;
@@ -580,7 +583,7 @@ namespace TimecheckCollectRawConsole
                 WriteErrorToEventLog(sProcess, "InsertAndUpdateProcessedData(SwipeCardNo: " + Employee_Code_Id + ";Date: " + Date + ";Shift_Id: "
                      + Shift_Id + ";Intime: " + Intime + ";Attendance: " + Attendance + ";InNotation: " + InNotation
                      + ";LateIn: " + LateIn + ";LateInMins: " + LateInMins + ";Type: " + Type + ");Error: " + ex.ToString());
-
+                throw;
             }
 
         }
@@ -674,6 +677,7 @@ namespace TimecheckCollectRawConsole
                 string sProcess = "CollectRawData";
                 WriteErrorToEventLog(sProcess, "GetLastOut(SwipeCardNo:" + inSwipeCardNo + ";Date: " + inDate
                     + ");Error : " + ex.Message);
+                throw;
             }
 
             return strLastOut;

@@ -211,6 +211,7 @@ namespace TimecheckCollectRawConsole
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 if (dt.Rows.Count > 0)
@@ -541,7 +542,7 @@ namespace TimecheckCollectRawConsole
             }
             catch (Exception)
             {
-
+                throw;
             }
             return 1;
 

@@ -414,6 +414,7 @@ namespace TimecheckCollectRawConsole
             catch (Exception ex)
             {
                 WriteErrorToEventLog("CollectRawData", "GetLevelId; SwipeCardNo : " + inClk_EmpId + "; Date : " + inClk_Date + " ; Error : " + ex.Message);
+                throw;
             }
 
             return gstrCompanyId;
@@ -476,6 +477,7 @@ namespace TimecheckCollectRawConsole
             catch (Exception objexc)
             {
                 WriteErrorToEventLog("CollectRawData", "function : GetClockDate strIsAutoShiftEmployee ; SwipeCardNo : " + SwipeCardNo + "; Date : " + inClk_Date + "; Time : " + inClk_Time + "; Error : " + objexc.ToString());
+                throw;
             }
 
             try
@@ -623,6 +625,7 @@ namespace TimecheckCollectRawConsole
             catch (Exception objexc)
             {
                 WriteErrorToEventLog("CollectRawData", "function : GetClockDate ; SwipeCardNo : " + SwipeCardNo + "; Date : " + inClk_Date + "; Time : " + inClk_Time + "; Error : " + objexc.ToString());
+                throw;
             }
 
             return DateTime.Parse(gstrClockDate, Culture).ToShortDateString();
