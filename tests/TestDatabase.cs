@@ -27,7 +27,7 @@ namespace TimeCheck.Tests
             string testDirectory = Path.GetDirectoryName(new Uri(typeof(TestDatabase).Assembly.CodeBase).LocalPath);
             string configuration = Path.GetFileName(Path.GetDirectoryName(testDirectory));
             RepositoryRoot = Path.GetFullPath(Path.Combine(testDirectory, "..", "..", "..", ".."));
-            ConsoleExe = Path.Combine(RepositoryRoot, "006_TimecheckCollectRawConsole", "bin", configuration, "net48", "TimecheckCollectRawConsole.exe");
+            ConsoleExe = Path.Combine(RepositoryRoot, "TimecheckCollectRawConsole", "bin", configuration, "net48", "TimecheckCollectRawConsole.exe");
             ConnectionString = ConfigurationManager.OpenExeConfiguration(ConsoleExe).ConnectionStrings.ConnectionStrings["Timecheck"].ConnectionString;
         }
 
