@@ -68,12 +68,12 @@ namespace TimeCheck.Tests
         {
             SignIn(1);
 
-            string swipeData = Get("001_part/src/ReportViewer.aspx?ReportName=EmployeeSwipeData");
+            string swipeData = Get("Reports/ReportViewer.aspx?ReportName=EmployeeSwipeData");
             Assert.Contains("id=\"rptViewer\" data-printmode=\"Pdf\" data-toolpanelview=\"None\"", swipeData);
             Assert.DoesNotContain("id=\"btnFirst\"", swipeData);
             Assert.DoesNotContain("id=\"lbltotal\"", swipeData);
 
-            string other = Get("001_part/src/ReportViewer.aspx?ReportName=MonthlyAttendance&rptType=1&HeaderVar1=1/1/2024&HeaderVar2=1/31/2024");
+            string other = Get("Reports/ReportViewer.aspx?ReportName=MonthlyAttendance&rptType=1&HeaderVar1=1/1/2024&HeaderVar2=1/31/2024");
             Assert.Contains("id=\"rptViewer\" data-printmode=\"ActiveX\"", other);
             Assert.Contains("id=\"btnFirst\"", other);
             Assert.Contains("id=\"lbltotal\"", other);
@@ -99,8 +99,8 @@ namespace TimeCheck.Tests
                 ('1004', 3), ('1004', 4), ('1004', 5), ('1004', 6), ('1005', 9), ('1005', 10), ('1005', 11), ('1005', 12), ('1006', 3), ('1006', 4), ('1006', 5))");
             SignIn(1, "en-GB");
 
-            string report = Get("001_part/src/ReportViewer.aspx?ReportName=AbsentList&rptType=2&ParentLevelID=21&HeaderVar1=01/03/2025&HeaderVar2=31/03/2025&ContAbsentDays=3");
-            string display = Get("001_part/src/ReportViewer.aspx?ReportName=AbsentListDisplay");
+            string report = Get("Reports/ReportViewer.aspx?ReportName=AbsentList&rptType=2&ParentLevelID=21&HeaderVar1=01/03/2025&HeaderVar2=31/03/2025&ContAbsentDays=3");
+            string display = Get("Reports/ReportViewer.aspx?ReportName=AbsentListDisplay");
 
             foreach (string page in new[] { report, display })
             {
@@ -116,8 +116,8 @@ namespace TimeCheck.Tests
             TestDatabase.Reset();
             TestDatabase.Execute("INSERT INTO TA_Tbl_OrganisationLevel (Id, ParentId, LevelName) VALUES (1, 0, 'Head Office'), (2, 1, 'North Plant')");
 
-            Assert.Equal("Head Office", Get("002_part/src/LevelName_Remote.aspx?Level_Id=1"));
-            Assert.Equal("North Plant", Get("002_part/src/LevelName_Remote.aspx?Level_Id=2"));
+            Assert.Equal("Head Office", Get("Masters/LevelName_Remote.aspx?Level_Id=1"));
+            Assert.Equal("North Plant", Get("Masters/LevelName_Remote.aspx?Level_Id=2"));
         }
 
         [Theory]
@@ -125,7 +125,7 @@ namespace TimeCheck.Tests
         [InlineData("btn_cancel=Cancel", "TA_UI_MasterTransportationMappingMain.aspx")]
         public void TransportationMappingListRedirectsOnAddAndCancel(string button, string page)
         {
-            string path = "003_part/src/Master_TA_UI_MasterTransportationMappingList.aspx";
+            string path = "Master/TA_UI_MasterTransportationMappingList.aspx";
             string list = Get(path);
             string form = button;
             foreach (string field in new[] { "__VIEWSTATE", "__EVENTVALIDATION" })
@@ -134,7 +134,7 @@ namespace TimeCheck.Tests
             using (HttpWebResponse response = Send(path, form))
             {
                 Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-                Assert.EndsWith("/003_part/src/" + page, response.Headers["Location"]);
+                Assert.EndsWith("/Master/" + page, response.Headers["Location"]);
             }
         }
 
@@ -145,7 +145,7 @@ namespace TimeCheck.Tests
             TestDatabase.Execute("INSERT INTO TA_Tbl_Employee (Employee_Code, Employee_Name, SwipeCardNo, Level_Id) VALUES ('E1', 'Asha', '1001', 1)");
             SignIn(TestDatabase.Query("SELECT Employee_Id FROM TA_Tbl_Employee WHERE Employee_Code = 'E1'").Rows[0][0]);
 
-            Get("004_part/src/AjaxShiftRequtionpage.aspx");
+            Get("Transactions/AjaxShiftRequtionpage.aspx");
         }
 
         [Fact]
@@ -153,7 +153,7 @@ namespace TimeCheck.Tests
         {
             SignIn(1);
 
-            string page = Get("005_part/src/BonusLeaveList.aspx");
+            string page = Get("Transactions/TA_UI_Transactions/BonusLeaveList.aspx");
             Assert.Contains(">Bonus Leave</span>", page);
             Assert.Contains(">Bonus Leave Allocation</span>", page);
             Assert.Contains(">Bonus Leave Approval</span>", page);
