@@ -287,7 +287,7 @@ BEGIN
     FROM TA_Tbl_ShiftSettings;
 END $$
 
--- #1: the raw punches not yet processed.
+-- the raw punches not yet processed.
 DROP PROCEDURE IF EXISTS Proc_TA_GettingNonProcessedRawDataRecords $$
 CREATE PROCEDURE Proc_TA_GettingNonProcessedRawDataRecords()
 BEGIN
@@ -297,7 +297,7 @@ BEGIN
     ORDER BY Clk_Id;
 END $$
 
--- #41: the manual time entries not yet processed.
+-- the manual time entries not yet processed.
 DROP PROCEDURE IF EXISTS Proc_TA_GetRawDataFromManualEntry $$
 CREATE PROCEDURE Proc_TA_GetRawDataFromManualEntry()
 BEGIN
@@ -310,7 +310,7 @@ BEGIN
     ORDER BY ManualTimeEntry_Id;
 END $$
 
--- #49: the terminals ("A": all of them).
+-- the terminals ("A": all of them).
 DROP PROCEDURE IF EXISTS Proc_TA_SelectTerminalDetails $$
 CREATE PROCEDURE Proc_TA_SelectTerminalDetails(IN Type VARCHAR(5), IN TerminalID BIGINT, IN UserGroupName VARCHAR(50))
 BEGIN
@@ -319,8 +319,8 @@ BEGIN
     WHERE Type = 'A' OR Terminal_Id = TerminalID;
 END $$
 
--- ================================================================ ClockDetails look-ups, flags and errors (issue 3)
--- #2: 0 = the reader is an active terminal and its punch code is an active punch type (PunchType: its name);
+-- ================================================================ ClockDetails look-ups, flags and errors
+-- 0 = the reader is an active terminal and its punch code is an active punch type (PunchType: its name);
 -- 1 = no such active terminal; 2 = no such active punch code on it.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingTerminalStatus $$
 CREATE PROCEDURE Proc_TA_CheckingTerminalStatus(IN Terminal_ReaderID VARCHAR(50), IN inClk_Type VARCHAR(20))
@@ -337,7 +337,7 @@ BEGIN
     END IF;
 END $$
 
--- #3: the shift allocated to the card on that date: -1 weekly off, 0 none.
+-- the shift allocated to the card on that date: -1 weekly off, 0 none.
 DROP PROCEDURE IF EXISTS Proc_TA_GetShiftIDForParticularDate $$
 CREATE PROCEDURE Proc_TA_GetShiftIDForParticularDate(IN Clk_EmpId VARCHAR(50), IN date VARCHAR(50), IN CompanyId INT, IN Clk_time VARCHAR(50))
 BEGIN
@@ -345,35 +345,35 @@ BEGIN
                    WHERE a.SwipeCardNo = Clk_EmpId AND a.Shift_Date = fn_TA_Date(date)), 0) AS Shift_Id;
 END $$
 
--- #4: whether the shift is active ("True": the punch is processed).
+-- whether the shift is active ("True": the punch is processed).
 DROP PROCEDURE IF EXISTS Proc_TA_GetShiftUsingID $$
 CREATE PROCEDURE Proc_TA_GetShiftUsingID(IN ShiftID INT)
 BEGIN
     SELECT s.IsActive FROM TA_Tbl_Shift s WHERE s.Shift_Id = ShiftID;
 END $$
 
--- #5: the employee's organisation level.
+-- the employee's organisation level.
 DROP PROCEDURE IF EXISTS Proc_Ta_GetLevelIdForService $$
 CREATE PROCEDURE Proc_Ta_GetLevelIdForService(IN inClk_EmpId VARCHAR(50), IN inClk_Date VARCHAR(50))
 BEGIN
     SELECT e.Level_Id FROM TA_Tbl_Employee e WHERE e.SwipeCardNo = inClk_EmpId LIMIT 1;
 END $$
 
--- #6: a level and its parent (ParentId 0: the level is the company).
+-- a level and its parent (ParentId 0: the level is the company).
 DROP PROCEDURE IF EXISTS Proc_TA_GetCompanyDetails $$
 CREATE PROCEDURE Proc_TA_GetCompanyDetails(IN LevelId INT)
 BEGIN
     SELECT l.Id, l.ParentId, l.LevelName FROM TA_Tbl_OrganisationLevel l WHERE l.Id = LevelId;
 END $$
 
--- #7: "NO" or "YES".
+-- "NO" or "YES".
 DROP PROCEDURE IF EXISTS Proc_Ta_GettingIsAutoShiftEmployee $$
 CREATE PROCEDURE Proc_Ta_GettingIsAutoShiftEmployee(IN SwipeCardNo VARCHAR(50))
 BEGIN
     SELECT e.IsAutoShift FROM TA_Tbl_Employee e WHERE e.SwipeCardNo = SwipeCardNo LIMIT 1;
 END $$
 
--- #8: an auto-shift employee's clock date: the day (the punch's or the one before) on which an active
+-- an auto-shift employee's clock date: the day (the punch's or the one before) on which an active
 -- shift's window, from MaxHoursBeforeShift (the company's, else the default row's) before its start to
 -- its end, holds the punch; the punch's date when none does.
 DROP PROCEDURE IF EXISTS Proc_TA_GetClockDateForAutoShiftEmployee $$
@@ -393,7 +393,7 @@ BEGIN
     SELECT DATE_FORMAT(IFNULL(dtClockDate, DATE(dtmPunch)), '%c/%e/%Y') AS ClockDate;
 END $$
 
--- #9: the punch type that an active punch code means on an active reader.
+-- the punch type that an active punch code means on an active reader.
 DROP PROCEDURE IF EXISTS Proc_Ta_CheckingSpecificDeviceAndPunchTypeStatus $$
 CREATE PROCEDURE Proc_Ta_CheckingSpecificDeviceAndPunchTypeStatus(IN inClk_DeviceId VARCHAR(50), IN inClk_Type VARCHAR(20))
 BEGIN
@@ -406,14 +406,14 @@ BEGIN
     LIMIT 1;
 END $$
 
--- #10: the remarks of the punch type.
+-- the remarks of the punch type.
 DROP PROCEDURE IF EXISTS Proc_Ta_GettingPunchTypeRemarks $$
 CREATE PROCEDURE Proc_Ta_GettingPunchTypeRemarks(IN Clk_Type VARCHAR(20), IN PunchType VARCHAR(50))
 BEGIN
     SELECT p.PunchType_Remarks FROM TA_Tbl_PunchType p WHERE p.PunchType_Name = PunchType AND p.IsActive = 1 LIMIT 1;
 END $$
 
--- #11: the card's clock-details punches (In when inClk_Type holds "I", Out when it holds "O")
+-- the card's clock-details punches (In when inClk_Type holds "I", Out when it holds "O")
 -- within PunchInterval minutes of this one.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckIgnoreDuplicatePunches $$
 CREATE PROCEDURE Proc_TA_CheckIgnoreDuplicatePunches(IN inShiftType TINYINT(1), IN inClk_CardId VARCHAR(50), IN inClk_Date VARCHAR(50),
@@ -429,7 +429,7 @@ BEGIN
               AND ABS(TIMESTAMPDIFF(SECOND, TIMESTAMP(c.Clk_OutDate, c.Clk_OutTime), dtmPunch)) <= intSeconds) AS DuplicateCount;
 END $$
 
--- #12: the card's punches at exactly that date and time, in clock details and void punches.
+-- the card's punches at exactly that date and time, in clock details and void punches.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckExactDuplicateRecordExists $$
 CREATE PROCEDURE Proc_TA_CheckExactDuplicateRecordExists(IN Clk_CardId VARCHAR(50), IN Clk_Date VARCHAR(50), IN Clk_Time VARCHAR(50))
 BEGIN
@@ -441,7 +441,7 @@ BEGIN
               AND v.Clk_PunchDate = dtDate AND v.Clk_PunchTime = tmTime) AS Count;
 END $$
 
--- #13: "C": how many directions the reader is mapped to at the entrance; "T": its direction.
+-- "C": how many directions the reader is mapped to at the entrance; "T": its direction.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingDeviceMappingInEntrance $$
 CREATE PROCEDURE Proc_TA_CheckingDeviceMappingInEntrance(IN Clk_DeviceId VARCHAR(50), IN Type VARCHAR(2))
 BEGIN
@@ -452,7 +452,7 @@ BEGIN
     END IF;
 END $$
 
--- #14: a break punch stored in clock details (Break In on the In side, Break Out on the Out side)
+-- a break punch stored in clock details (Break In on the In side, Break Out on the Out side)
 -- belongs to the clock date of the punches it corresponds to.
 DROP PROCEDURE IF EXISTS Proc_Ta_MappingCorrespondingPunches $$
 CREATE PROCEDURE Proc_Ta_MappingCorrespondingPunches(IN clk_empid VARCHAR(50), IN clk_InOrOutDeviceId VARCHAR(50), IN clk_InOrOutDate VARCHAR(50),
@@ -466,7 +466,7 @@ BEGIN
             AND c.Clk_OutDate = fn_TA_Date(clk_InOrOutDate) AND c.Clk_OutTime = fn_TA_Time(clk_InOrOutTime)));
 END $$
 
--- #15: flags a raw punch ("C", by Clk_Id) or a manual entry ("M", "MU", by ManualTimeEntry_Id).
+-- flags a raw punch ("C", by Clk_Id) or a manual entry ("M", "MU", by ManualTimeEntry_Id).
 DROP PROCEDURE IF EXISTS Proc_TA_UpdateRawDataFlag $$
 CREATE PROCEDURE Proc_TA_UpdateRawDataFlag(IN CLK_ID BIGINT, IN ReasonId INT, IN Clk_Flag INT, IN Clk_Process INT, IN Type VARCHAR(2))
 BEGIN
@@ -477,21 +477,19 @@ BEGIN
     END IF;
 END $$
 
--- #16: records an error against a raw punch ("C") or a manual entry ("M", "MU").
+-- records an error against a raw punch ("C") or a manual entry ("M", "MU").
 DROP PROCEDURE IF EXISTS Proc_TA_WriteErrorDetails $$
 CREATE PROCEDURE Proc_TA_WriteErrorDetails(IN Clk_Id VARCHAR(50), IN strErrorMessage TEXT, IN Type VARCHAR(2))
 BEGIN
     INSERT INTO TA_Tbl_ErrorDetails (Clk_Id, ErrorMessage, Type) VALUES (Clk_Id, strErrorMessage, Type);
 END $$
 
--- ================================================================ end of issue 3
-
--- ================================================================ pairing In and Out into clock details (issue 4)
+-- ================================================================ pairing In and Out into clock details
 -- A clock-details row holds one In and its Out; its punch date-times are
 -- TIMESTAMP(Clk_InDate, Clk_InTime) and TIMESTAMP(Clk_OutDate, Clk_OutTime).
--- Reader lists (strOutDeviceId) come from #18 joined as r1','r2',...,'rn.
+-- Reader lists (strOutDeviceId) come from Proc_TA_GetEquivalentDeviceDetails joined as r1','r2',...,'rn.
 
--- #17: the employee's clock-details punches in that direction ("I"/"O") at that date and time.
+-- the employee's clock-details punches in that direction ("I"/"O") at that date and time.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingDataExistsOrNotUsingPunchType $$
 CREATE PROCEDURE Proc_TA_CheckingDataExistsOrNotUsingPunchType(IN PunchType VARCHAR(5), IN inClk_EmpId VARCHAR(50), IN inClk_Date VARCHAR(100), IN inClk_Time VARCHAR(100))
 BEGIN
@@ -502,7 +500,7 @@ BEGIN
         OR (PunchType = 'O' AND cd.Clk_OutDate = fn_TA_Date(inClk_Date) AND cd.Clk_OutTime = fn_TA_Time(inClk_Time)));
 END $$
 
--- #18: the readers of the other direction: for an In ("I") the readers mapped Out, for an Out ("O") those mapped In.
+-- the readers of the other direction: for an In ("I") the readers mapped Out, for an Out ("O") those mapped In.
 DROP PROCEDURE IF EXISTS Proc_TA_GetEquivalentDeviceDetails $$
 CREATE PROCEDURE Proc_TA_GetEquivalentDeviceDetails(IN Type VARCHAR(5))
 BEGIN
@@ -513,7 +511,7 @@ BEGIN
     ORDER BY t.Terminal_ReaderID;
 END $$
 
--- #19: the row whose In ("I") or Out ("O") the new punch replaces: the new punch lies between the row's In and Out,
+-- the row whose In ("I") or Out ("O") the new punch replaces: the new punch lies between the row's In and Out,
 -- and the row's other side was punched at one of the listed readers.
 DROP PROCEDURE IF EXISTS Proc_TA_GettingDataFromClockDetails $$
 CREATE PROCEDURE Proc_TA_GettingDataFromClockDetails(IN inClk_EmpId VARCHAR(50), IN strOutDeviceId VARCHAR(4000), IN strInDateTime VARCHAR(100), IN Type VARCHAR(5))
@@ -531,7 +529,7 @@ BEGIN
     LIMIT 1;
 END $$
 
--- #20: the row of the clock date that the new punch pairs with: for an In ("I") the first Out-only row
+-- the row of the clock date that the new punch pairs with: for an In ("I") the first Out-only row
 -- after it, for an Out ("O") the last In-only row before it; the row's punch was at one of the listed readers.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingDataExistsAlready $$
 CREATE PROCEDURE Proc_TA_CheckingDataExistsAlready(IN inClk_EmpId VARCHAR(50), IN strOutDeviceId VARCHAR(4000), IN strInDateTime VARCHAR(100), IN gstrClockDate VARCHAR(100), IN Type VARCHAR(5))
@@ -559,7 +557,7 @@ BEGIN
     END IF;
 END $$
 
--- #21: the employee's clock-details punches (In or Out) strictly between the two date-times; always one row.
+-- the employee's clock-details punches (In or Out) strictly between the two date-times; always one row.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingAnyNonMappedInDataExists $$
 CREATE PROCEDURE Proc_TA_CheckingAnyNonMappedInDataExists(IN strInDateTime VARCHAR(100), IN strOutDateTime VARCHAR(100), IN inClk_EmpId VARCHAR(50), IN Type VARCHAR(5))
 BEGIN
@@ -571,7 +569,7 @@ BEGIN
                 AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmFrom AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) < dtmTo) AS RecordCount;
 END $$
 
--- #22: writes the punch onto the In ("I", with the clock date) or the Out ("O") of row Clk_Id.
+-- writes the punch onto the In ("I", with the clock date) or the Out ("O") of row Clk_Id.
 DROP PROCEDURE IF EXISTS Proc_TA_UpdateInAndOutPunchDetails $$
 CREATE PROCEDURE Proc_TA_UpdateInAndOutPunchDetails(IN inClk_DeviceId VARCHAR(50), IN inClk_Date VARCHAR(100), IN inClk_Time VARCHAR(100), IN inClk_Type VARCHAR(50),
     IN inClk_Remarks VARCHAR(500), IN inClk_User VARCHAR(50), IN gstrClockDate VARCHAR(100), IN inClk_Status VARCHAR(5), IN Clk_Id VARCHAR(20),
@@ -592,7 +590,7 @@ BEGIN
     END IF;
 END $$
 
--- #23: a new clock-details row holding an In ("I") or an Out ("O"), or a void punch ("IV"/"OV").
+-- a new clock-details row holding an In ("I") or an Out ("O"), or a void punch ("IV"/"OV").
 DROP PROCEDURE IF EXISTS Proc_TA_InsertInAndOutPunchDetails $$
 CREATE PROCEDURE Proc_TA_InsertInAndOutPunchDetails(IN gstrCompanyId VARCHAR(20), IN inClk_EmpId VARCHAR(50), IN inClk_DeviceId VARCHAR(50), IN inClk_Date VARCHAR(100),
     IN inClk_Time VARCHAR(100), IN inPunchType VARCHAR(50), IN gstrClockDate VARCHAR(100), IN inClk_Remarks VARCHAR(500), IN inClk_User VARCHAR(50),
@@ -616,7 +614,7 @@ BEGIN
     END IF;
 END $$
 
--- #24: the row of the clock date whose In and Out lie on either side of the punch (free scan).
+-- the row of the clock date whose In and Out lie on either side of the punch (free scan).
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData $$
 CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData(IN inClk_EmpId VARCHAR(50), IN gstrClockDate VARCHAR(100), IN strDateTime VARCHAR(100))
 BEGIN
@@ -630,7 +628,7 @@ BEGIN
     LIMIT 1;
 END $$
 
--- #25: the punches of the clock date around the punch: the last Out before it (Type "Out")
+-- the punches of the clock date around the punch: the last Out before it (Type "Out")
 -- and the first In after it (Type "In"), each with its row and date-time.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData1 $$
 CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData1(IN inClk_EmpId VARCHAR(50), IN gstrClockDate VARCHAR(100), IN strDateTime VARCHAR(100))
@@ -648,7 +646,7 @@ BEGIN
      ORDER BY PunchDateTime LIMIT 1);
 END $$
 
--- #26: the first row of the clock date, with its In date-time.
+-- the first row of the clock date, with its In date-time.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData2 $$
 CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData2(IN inClk_EmpId VARCHAR(50), IN gstrClockDate VARCHAR(100), IN strDateTime VARCHAR(100))
 BEGIN
@@ -659,7 +657,7 @@ BEGIN
     LIMIT 1;
 END $$
 
--- #27: the employee's rows whose In is on the punch's date; Type "F" when the In was punched at a
+-- the employee's rows whose In is on the punch's date; Type "F" when the In was punched at a
 -- free-scan reader (mapped both In and Out), "N" otherwise.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData3 $$
 CREATE PROCEDURE Proc_TA_CheckingInAndOutTimeLiesBwAnyExistingData3(IN inClk_EmpId VARCHAR(50), IN strDateTime VARCHAR(100))
@@ -671,7 +669,7 @@ BEGIN
     ORDER BY TIMESTAMP(cd.Clk_InDate, cd.Clk_InTime), cd.Clk_Id;
 END $$
 
--- #28: the employee's In and Out punches later than the date-time.
+-- the employee's In and Out punches later than the date-time.
 DROP PROCEDURE IF EXISTS Proc_Ta_CountTotInAndOutPunches $$
 CREATE PROCEDURE Proc_Ta_CountTotInAndOutPunches(IN inClk_EmpId VARCHAR(50), IN strOutDateTime VARCHAR(100))
 BEGIN
@@ -680,7 +678,7 @@ BEGIN
          + (SELECT COUNT(*) FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_EmpId = inClk_EmpId AND TIMESTAMP(cd.Clk_OutDate, cd.Clk_OutTime) > dtmFrom) AS Count;
 END $$
 
--- #29: row inClk_Id with its Out ("O") or In ("I") punch.
+-- row inClk_Id with its Out ("O") or In ("I") punch.
 DROP PROCEDURE IF EXISTS Proc_TA_GetInAndOutPunchDetails $$
 CREATE PROCEDURE Proc_TA_GetInAndOutPunchDetails(IN inClk_Id INT, IN Type VARCHAR(5))
 BEGIN
@@ -693,7 +691,7 @@ BEGIN
     END IF;
 END $$
 
--- #30: the row of the clock date that a free-scan punch goes into:
+-- the row of the clock date that a free-scan punch goes into:
 -- "R" the first row whose In is later than the punch (a displaced Out becomes its In),
 -- "U" the first row with an Out later than the punch and no In, "T" the last row with an In earlier than the punch and no Out.
 DROP PROCEDURE IF EXISTS Proc_Ta_GetClockID_FirstData $$
@@ -718,16 +716,14 @@ BEGIN
     END IF;
 END $$
 
--- #31: a row when the employee has any clock details.
+-- a row when the employee has any clock details.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingEmployeeAvailedInClockDetails $$
 CREATE PROCEDURE Proc_TA_CheckingEmployeeAvailedInClockDetails(IN inClk_EmpId VARCHAR(50))
 BEGIN
     SELECT cd.Clk_Id FROM TA_Tbl_ClockDetails cd WHERE cd.Clk_EmpId = inClk_EmpId LIMIT 1;
 END $$
 
--- ================================================================ end of issue 4
-
--- ================================================================ processed data (issue 5)
+-- ================================================================ processed data
 -- Holidays: a date that is a holiday gets no late-in or early-out mark.
 CREATE TABLE IF NOT EXISTS TA_Tbl_Holiday (
     Holiday_Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -773,14 +769,14 @@ CREATE TABLE IF NOT EXISTS TA_Tbl_ProcessedData (
     PRIMARY KEY (Employee_Code_Id, Date)
 ) $$
 
--- #32: 1 when the date is a holiday, else 0.
+-- 1 when the date is a holiday, else 0.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckForHolidayForCollect $$
 CREATE PROCEDURE Proc_TA_CheckForHolidayForCollect(IN dtmDate DATETIME)
 BEGIN
     SELECT IF(EXISTS(SELECT 1 FROM TA_Tbl_Holiday h WHERE h.Holiday_Date = DATE(dtmDate)), 1, 0) AS Holiday;
 END $$
 
--- #33: the employee's permission on the date.
+-- the employee's permission on the date.
 DROP PROCEDURE IF EXISTS Proc_Ta_GettingPermissionDetailsForService $$
 CREATE PROCEDURE Proc_Ta_GettingPermissionDetailsForService(IN inEmployee_Code_Id VARCHAR(50), IN dtmDate DATETIME)
 BEGIN
@@ -790,7 +786,7 @@ BEGIN
     ORDER BY p.Permission_FromTime;
 END $$
 
--- #34: the employee's leave on the date.
+-- the employee's leave on the date.
 DROP PROCEDURE IF EXISTS Proc_Ta_SelectLeaveDetailsForService $$
 CREATE PROCEDURE Proc_Ta_SelectLeaveDetailsForService(IN inEmployee_Code_Id VARCHAR(50), IN dtmDate DATETIME)
 BEGIN
@@ -799,7 +795,7 @@ BEGIN
     WHERE l.SwipeCardNo = inEmployee_Code_Id AND l.Leave_Date = DATE(dtmDate);
 END $$
 
--- #35: a row when the permission period holds the shift's start (In) or end (Out),
+-- a row when the permission period holds the shift's start (In) or end (Out),
 -- given as "<clock date> <time>".
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingPermissionAvailedDuringShiftStartTime $$
 CREATE PROCEDURE Proc_TA_CheckingPermissionAvailedDuringShiftStartTime(IN gintShiftId INT, IN Shift_StartTime VARCHAR(100),
@@ -810,7 +806,7 @@ BEGIN
     WHERE TIME(fn_TA_DateTime(Shift_StartTime)) BETWEEN fn_TA_Time(Permission_FromTime) AND fn_TA_Time(Permission_ToTime);
 END $$
 
--- #36: the employee's first In on the clock date, as a date and time.
+-- the employee's first In on the clock date, as a date and time.
 DROP PROCEDURE IF EXISTS Proc_Ta_GetFirstInDetailsForService $$
 CREATE PROCEDURE Proc_Ta_GetFirstInDetailsForService(IN inSwipeCardNo VARCHAR(50), IN inDate VARCHAR(50))
 BEGIN
@@ -820,7 +816,7 @@ BEGIN
       AND c.Clk_InDate IS NOT NULL AND c.Clk_InTime IS NOT NULL;
 END $$
 
--- #37: the employee's last Out on the clock date, as a date and time.
+-- the employee's last Out on the clock date, as a date and time.
 DROP PROCEDURE IF EXISTS Proc_Ta_GetLastOutForService $$
 CREATE PROCEDURE Proc_Ta_GetLastOutForService(IN Employeecode VARCHAR(50), IN Date VARCHAR(50))
 BEGIN
@@ -830,7 +826,7 @@ BEGIN
       AND c.Clk_OutDate IS NOT NULL AND c.Clk_OutTime IS NOT NULL;
 END $$
 
--- #38: the employee's processed-data row for the clock date (Datafrom "I"/"O": the side being written).
+-- the employee's processed-data row for the clock date (Datafrom "I"/"O": the side being written).
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingDataAlreadyExistsInProcessedData $$
 CREATE PROCEDURE Proc_TA_CheckingDataAlreadyExistsInProcessedData(IN Clk_EmpId VARCHAR(50), IN ClockDate VARCHAR(50), IN Datafrom VARCHAR(2))
 BEGIN
@@ -840,7 +836,7 @@ BEGIN
     WHERE p.Employee_Code_Id = Clk_EmpId AND p.Date = fn_TA_Date(ClockDate);
 END $$
 
--- #39: writes the In ("I" insert, "UI" update) or the Out ("IO"/"O" insert, "UO" update)
+-- writes the In ("I" insert, "UI" update) or the Out ("IO"/"O" insert, "UO" update)
 -- of the day's row; for the Out, Intime, InNotation, LateIn and LateInMins carry
 -- the out time, out notation and early-out. "U": the time is unchanged, nothing to write.
 DROP PROCEDURE IF EXISTS Proc_TA_InsertAndUpdateProcessedData $$
@@ -867,7 +863,7 @@ BEGIN
     END IF;
 END $$
 
--- #40: marks the employee's days from the day before the clock date to the day after
+-- marks the employee's days from the day before the clock date to the day after
 -- to be processed again.
 DROP PROCEDURE IF EXISTS Proc_TA_UpdateProcessflag $$
 CREATE PROCEDURE Proc_TA_UpdateProcessflag(IN inClk_EmpId VARCHAR(50), IN inClockDate VARCHAR(50))
@@ -877,11 +873,10 @@ BEGIN
     WHERE p.Employee_Code_Id = inClk_EmpId
       AND p.Date BETWEEN fn_TA_Date(inClockDate) - INTERVAL 1 DAY AND fn_TA_Date(inClockDate) + INTERVAL 1 DAY;
 END $$
--- ================================================================ end of issue 5
 
--- ================================================================ manual time entries (issue 6)
+-- ================================================================ manual time entries
 
--- #42: the employee's In ("I") or Out ("O") already in the clock details at that date and
+-- the employee's In ("I") or Out ("O") already in the clock details at that date and
 -- time on the entry's terminal (InReaderID is the terminal id): any row means skip that side.
 DROP PROCEDURE IF EXISTS Proc_TA_CheckingEmployeeRecordAvailedForParticularDate $$
 CREATE PROCEDURE Proc_TA_CheckingEmployeeRecordAvailedForParticularDate(IN inClk_EmpId VARCHAR(50), IN InReaderID VARCHAR(50),
@@ -895,14 +890,14 @@ BEGIN
         OR (type = 'O' AND c.Clk_OutDeviceId = t.Terminal_ReaderID AND c.Clk_OutDate = fn_TA_Date(InDate) AND c.Clk_OutTime = fn_TA_Time(InTime)));
 END $$
 
--- #43: the reader id of a terminal.
+-- the reader id of a terminal.
 DROP PROCEDURE IF EXISTS Proc_TA_GetReaderDetails $$
 CREATE PROCEDURE Proc_TA_GetReaderDetails(IN inTerminalId INT)
 BEGIN
     SELECT Terminal_ReaderID FROM TA_Tbl_Terminal WHERE Terminal_Id = inTerminalId;
 END $$
 
--- #44: the reader's active punch code for an active punch type name (none: "").
+-- the reader's active punch code for an active punch type name (none: "").
 DROP PROCEDURE IF EXISTS Proc_TA_GetPunchValue $$
 CREATE PROCEDURE Proc_TA_GetPunchValue(IN inClk_DeviceId VARCHAR(50), IN inPunchType VARCHAR(50))
 BEGIN
@@ -914,16 +909,15 @@ BEGIN
     ORDER BY tp.PunchValue
     LIMIT 1;
 END $$
--- ================================================================ end of issue 6
 
--- ================================================================ collecting text files and device databases (issues 7, 8)
+-- ================================================================ collecting text files and device databases
 -- The last log id collected from each monthly log table of a device database (ESSL).
 CREATE TABLE IF NOT EXISTS TA_Tbl_DeviceLogTableDetails (
     DeviceLog_TableName VARCHAR(100) NOT NULL PRIMARY KEY,  -- <TableName><month>_<year>
     LastLogID BIGINT NOT NULL DEFAULT 0
 ) $$
 
--- #45: the configuration of a terminal data type (folders of text files, or a device database).
+-- the configuration of a terminal data type (folders of text files, or a device database).
 DROP PROCEDURE IF EXISTS Proc_TA_GettingDeviceDataBaseDetails $$
 CREATE PROCEDURE Proc_TA_GettingDeviceDataBaseDetails(IN FileType VARCHAR(20), IN TerminalDataTypeId INT)
 BEGIN
@@ -932,7 +926,7 @@ BEGIN
     WHERE t.TerminalDataType_Id = TerminalDataTypeId AND t.FileType = FileType;
 END $$
 
--- #46: a collected punch, stored as received and not yet processed; a punch stored before is not stored
+-- a collected punch, stored as received and not yet processed; a punch stored before is not stored
 -- again (text files without a backup type stay in their folder and are read again on every run).
 CREATE INDEX IF NOT EXISTS IX_TA_Tbl_Clk_RawData_Clk_CardId ON TA_Tbl_Clk_RawData (Clk_CardId) $$
 DROP PROCEDURE IF EXISTS Proc_TA_InsertRawDataDetails $$
@@ -945,7 +939,7 @@ BEGIN
                       AND r.Clk_Date = CLK_DATE AND r.Clk_Time = CLK_TIME AND r.Clk_Type = CLK_TYPE);
 END $$
 
--- #47: the last log id collected from a device log table (no row: none yet).
+-- the last log id collected from a device log table (no row: none yet).
 DROP PROCEDURE IF EXISTS Proc_TA_GetDeviceLogTableDetails $$
 CREATE PROCEDURE Proc_TA_GetDeviceLogTableDetails(IN DeviceLog_TableName VARCHAR(100))
 BEGIN
@@ -954,7 +948,7 @@ BEGIN
     WHERE d.DeviceLog_TableName = DeviceLog_TableName;
 END $$
 
--- #48: stores a device log table's last log id. The caller passes 0 when it read no
+-- stores a device log table's last log id. The caller passes 0 when it read no
 -- rows, so a stored id never goes back.
 DROP PROCEDURE IF EXISTS Proc_Ta_InsertAndUpdateDeviceLogTableDetails $$
 CREATE PROCEDURE Proc_Ta_InsertAndUpdateDeviceLogTableDetails(IN TblName VARCHAR(100), IN LastLogID DOUBLE)
@@ -964,9 +958,8 @@ BEGIN
     ON DUPLICATE KEY UPDATE TA_Tbl_DeviceLogTableDetails.LastLogID =
         GREATEST(TA_Tbl_DeviceLogTableDetails.LastLogID, VALUES(TA_Tbl_DeviceLogTableDetails.LastLogID));
 END $$
--- ================================================================ end of issues 7, 8
 
--- ================================================================ iris-reader logs (issue 9)
+-- ================================================================ iris-reader logs
 
 -- The iris logs already stored as raw punches, per terminal (reader id), so that
 -- InsertIrisLogsFromDevice stores each log once although the reader hands all its logs every run.
@@ -976,7 +969,7 @@ CREATE TABLE IF NOT EXISTS TA_Tbl_IrisLog (
     PRIMARY KEY (Terminal_ReaderID, LogUID)
 ) $$
 
--- #50: the iris reader's "Recognition"/"Allowed" logs, as DataTable.WriteXml writes them
+-- the iris reader's "Recognition"/"Allowed" logs, as DataTable.WriteXml writes them
 -- (<DocumentElement><IrisLog_Table>...; Timestamp like "2024-01-31T08:05:00+00:00", the
 -- reader's local time followed by an offset that is dropped), become raw punches of the reader
 -- TerminalID: card = SubjectUID, date and time written as the program writes them ("1/31/2024",
@@ -1005,11 +998,10 @@ BEGIN
         SET intRow = intRow + 1;
     END WHILE;
 END $$
--- ================================================================ end of issue 9
 
 DELIMITER ;
 
--- Web pages (issue 10)
+-- Web pages
 DELIMITER $$
 
 -- cls_Common.GetOrgLevel_FromLevelID: the organisation level's name (LevelName_Remote.aspx).

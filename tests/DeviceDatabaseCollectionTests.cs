@@ -7,7 +7,7 @@ using Xunit;
 namespace TimeCheck.Tests
 {
     /// <summary>
-    /// Issue 8: CollectMDBRawData, run through the console, on a device database made with
+    /// CollectMDBRawData, run through the console, on a device database made with
     /// stubs/device-db.sql (named after the console's database: "&lt;database&gt;_device").
     /// </summary>
     public class DeviceDatabaseCollectionTests : IDisposable

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TimeCheck.Tests
 {
-    /// <summary>Issue 7: CollectTextFileRawData, run through the console.</summary>
+    /// <summary>CollectTextFileRawData, run through the console.</summary>
     public class TextFileCollectionTests : IDisposable
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "timecheck-textfiles-" + Guid.NewGuid().ToString("N"));
