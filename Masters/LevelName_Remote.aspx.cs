@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using System.Data;
 using System.Data.SqlClient;
 using Base;
 public partial class Masters_LevelName_Remote : Base.BasePage

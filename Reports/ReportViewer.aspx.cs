@@ -101,7 +101,7 @@ public partial class Reports_ReportViewer : BasePage
             return;
         }
 
-        if ((string)Request.QueryString["UserGroupName"] == "Admin" || (string)Request.QueryString["UserGroupName"] == "Mgmt" || (string)Request.QueryString["UserGroupName"] == "Management")
+        if (Request.QueryString["UserGroupName"] == "Admin" || Request.QueryString["UserGroupName"] == "Mgmt" || Request.QueryString["UserGroupName"] == "Management")
         {
             this.shft = 1;
         }
@@ -206,10 +206,10 @@ public partial class Reports_ReportViewer : BasePage
             this.chkunplan = int.Parse(Request.QueryString["chkunplan"]);  
 
         if (Request.QueryString["dtIntime"] != null)
-            this.dtIntime = (Request.QueryString["dtIntime"]).ToString();
+            this.dtIntime = Request.QueryString["dtIntime"];
 
         if (Request.QueryString["dtOutTime"] != null)
-            this.dtOutTime = (Request.QueryString["dtOutTime"]).ToString();
+            this.dtOutTime = Request.QueryString["dtOutTime"];
 
         if (!IsPostBack)
         {

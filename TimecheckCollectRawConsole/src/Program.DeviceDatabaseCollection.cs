@@ -21,8 +21,8 @@ namespace TimecheckCollectRawConsole
             {
                 return (string.Empty);
             }
-            string strInTime = string.Empty;
-            string strOutTime = string.Empty;
+            string hours = string.Empty;
+            string minutes = string.Empty;
             string seconds = string.Empty;
             string dd = string.Empty;
             string mm = string.Empty;
@@ -57,22 +57,22 @@ namespace TimecheckCollectRawConsole
             {
                 if (dateTime.Length == 5)
                 {
-                    strInTime = Convert.ToInt16(dateTime.Substring(0, 1), 16).ToString("00");
-                    strOutTime = Convert.ToInt16(dateTime.Substring(1, 2), 16).ToString("00");
+                    hours = Convert.ToInt16(dateTime.Substring(0, 1), 16).ToString("00");
+                    minutes = Convert.ToInt16(dateTime.Substring(1, 2), 16).ToString("00");
                     seconds = Convert.ToInt16(dateTime.Substring(3, 2), 16).ToString("00");
                 }
                 else if (dateTime.Length == 6)
                 {
-                    strInTime = Convert.ToInt16(dateTime.Substring(0, 2), 16).ToString("00");
-                    strOutTime = Convert.ToInt16(dateTime.Substring(2, 2), 16).ToString("00");
+                    hours = Convert.ToInt16(dateTime.Substring(0, 2), 16).ToString("00");
+                    minutes = Convert.ToInt16(dateTime.Substring(2, 2), 16).ToString("00");
                     seconds = Convert.ToInt16(dateTime.Substring(4, 2), 16).ToString("00");
                 }
-                dateTime = strInTime + ":" + strOutTime + ":" + seconds;
+                dateTime = hours + ":" + minutes + ":" + seconds;
             }
 
             try
             {
-                DateTime strTime = DateTime.Parse(dateTime, Culture);
+                DateTime parsedDateTime = DateTime.Parse(dateTime, Culture);
             }
             catch (Exception ex)
             {
@@ -92,7 +92,6 @@ namespace TimecheckCollectRawConsole
             DataTable dtlb_Tablenames = new DataTable();
             DataTable dtLastCollectedDetails = new DataTable();
             DateTime logtime = new DateTime();
-            logtime = new DateTime();
             string dataCollectionQuery = string.Empty;
             string strConnectionString = string.Empty;
             string connectionString = string.Empty;
@@ -119,7 +118,6 @@ namespace TimecheckCollectRawConsole
                     Console.WriteLine("Database Detailes reviewed successfully");
                     if (!(dtblDatabaseDetails.Rows[0]["ConnectionString"] == DBNull.Value))
                     {
-                        string extConStr = "";
                         strConnectionString = Convert.ToString(dtblDatabaseDetails.Rows[0]["ConnectionString"]);
                         if (strConnectionString != "")
                         {
@@ -188,13 +186,12 @@ namespace TimecheckCollectRawConsole
                     DataTable dtbl_LogIDDetails = new DataTable();
                     Culture.DateTimeFormat.ShortTimePattern = "hh:mm:ss tt";
                     Culture.DateTimeFormat.LongTimePattern = "hh:mm:ss tt";
-                    string finaltablename = "";
                     string tablename = "";
                     string tablenamequery = "";
 
                     //Variables used to get the table names in device dynamically
-                    int yearnowDB = Convert.ToInt32(DateTime.Now.Year);
-                    int monthnowDB = Convert.ToInt32(DateTime.Now.Month);
+                    int yearnowDB = DateTime.Now.Year;
+                    int monthnowDB = DateTime.Now.Month;
                     double logId = 0;
                     tablenamequery = "select name from MSysObjects where type In (1, 4, 6) and name = ";
                     string dataCollectionQueryForEssl = "";
@@ -210,11 +207,10 @@ namespace TimecheckCollectRawConsole
                                 {
                                     if (monthnowDB == 0)
                                     {
-                                        yearnowDB = Convert.ToInt16(yearnowDB) - 1;
+                                        yearnowDB = yearnowDB - 1;
                                         monthnowDB = 12;
                                     }
 
-                                    finaltablename = "";
                                     tablename = "";
                                     logId = 0;
                                     logioval = 0;
@@ -237,7 +233,7 @@ namespace TimecheckCollectRawConsole
                                         Console.WriteLine("Connection String: " + (connectionString != string.Empty ? "(set)" : "(empty)"));
                                         // Checking whether the formed table name is valid or not
                                         objDatafunction.InitializeRDBMSConnection(connectionString);
-                                        dtblTabName = objDatafunction.rdbmsExecuteQuery(tablenamequery + "'" + Convert.ToString(tablename) + "'", Convert.ToString(tablename));
+                                        dtblTabName = objDatafunction.rdbmsExecuteQuery(tablenamequery + "'" + tablename + "'", tablename);
                                         Console.WriteLine("Table Count : " + dtblTabName.Rows.Count);
                                         if (dtblTabName.Rows.Count > 0)
                                         {
@@ -535,9 +531,9 @@ namespace TimecheckCollectRawConsole
         {
             try
             {
-                OleDbParameter prmTableName = new OleDbParameter("@TableName", Convert.ToString(strTableName));
-                OleDbParameter prmFlagName = new OleDbParameter("@FlagName", Convert.ToString(strColFlag));
-                OleDbParameter prmnIndex = new OleDbParameter("@nIndex", Convert.ToString(nIndex));
+                OleDbParameter prmTableName = new OleDbParameter("@TableName", strTableName);
+                OleDbParameter prmFlagName = new OleDbParameter("@FlagName", strColFlag);
+                OleDbParameter prmnIndex = new OleDbParameter("@nIndex", nIndex);
                 OleDbParameter[] parameters = { prmTableName, prmFlagName, prmnIndex };
 
                 objDatafunction.ExecuteQueryUsingParameterRDBMS(parameters, "Proc_TA_UpdateFlagInDeviceDatabase");

@@ -55,11 +55,11 @@ namespace TimecheckCollectRawConsole
                             switch (strEqPunchType)
                             {
                                 case "I":
-                                    ReplaceInDetails(Convert.ToString(inClk_EmpId), Convert.ToString(inClk_DeviceId), DateTime.Parse(Convert.ToString(inClk_Date), Culture).ToShortDateString(), Convert.ToString(inClk_Time), strPunchType, inClk_Remarks, inClk_User, inClk_Status);
+                                    ReplaceInDetails(inClk_EmpId, inClk_DeviceId, DateTime.Parse(inClk_Date, Culture).ToShortDateString(), inClk_Time, strPunchType, inClk_Remarks, inClk_User, inClk_Status);
 
                                     break;
                                 case "O":
-                                    ReplaceOutDetails(Convert.ToString(inClk_EmpId), Convert.ToString(inClk_DeviceId), DateTime.Parse(Convert.ToString(inClk_Date), Culture).ToShortDateString(), Convert.ToString(inClk_Time), strPunchType, inClk_Remarks, inClk_User, inClk_Status);
+                                    ReplaceOutDetails(inClk_EmpId, inClk_DeviceId, DateTime.Parse(inClk_Date, Culture).ToShortDateString(), inClk_Time, strPunchType, inClk_Remarks, inClk_User, inClk_Status);
 
                                     break;
 
@@ -227,12 +227,12 @@ namespace TimecheckCollectRawConsole
                         if (inSwipe != string.Empty && inDevice != string.Empty && inDate != string.Empty && inTime != string.Empty)
                         {
                             UpdateInAndOutDetailsIntoClockDetails(inClk_DeviceId, inClk_Date, inClk_Time, inClk_Type, inClk_Remarks, inClk_User, this.gstrClockDate, inClk_Status, Convert.ToString(dt.Rows[0]["Clk_Id"]), "I", 0, "");
-                            InsertInAndOutDetails(inSwipe, inDevice, DateTime.Parse(inDate, Culture).ToShortDateString(), inTime, Convert.ToString(inPunchType), inClk_Remarks, inClk_User, inClk_Status, "I", "");
+                            InsertInAndOutDetails(inSwipe, inDevice, DateTime.Parse(inDate, Culture).ToShortDateString(), inTime, inPunchType, inClk_Remarks, inClk_User, inClk_Status, "I", "");
                         }
                     }
                     else
                     {
-                        InsertUpdateInDetails(Convert.ToString(inClk_EmpId), Convert.ToString(inClk_DeviceId), DateTime.Parse(Convert.ToString(inClk_Date), Culture).ToShortDateString(), Convert.ToString(inClk_Time), Convert.ToString(inClk_Type), inClk_Remarks, inClk_User, inClk_Status, outDeviceId);
+                        InsertUpdateInDetails(inClk_EmpId, inClk_DeviceId, DateTime.Parse(inClk_Date, Culture).ToShortDateString(), inClk_Time, inClk_Type, inClk_Remarks, inClk_User, inClk_Status, outDeviceId);
                     }
                 }
                 
@@ -366,7 +366,7 @@ namespace TimecheckCollectRawConsole
                     }
                     if (strInserted == "Y")
                     {
-                        InsertInAndOutDetails(Convert.ToString(inClk_EmpId), Convert.ToString(inClk_DeviceId), DateTime.Parse(Convert.ToString(inClk_Date), Culture).ToShortDateString(), Convert.ToString(inClk_Time), Type, inClk_Remarks, inClk_User, inClk_Status, "I", "");
+                        InsertInAndOutDetails(inClk_EmpId, inClk_DeviceId, DateTime.Parse(inClk_Date, Culture).ToShortDateString(), inClk_Time, Type, inClk_Remarks, inClk_User, inClk_Status, "I", "");
                     }
                 }
 
@@ -478,12 +478,12 @@ namespace TimecheckCollectRawConsole
                         {
                             UpdateInAndOutDetailsIntoClockDetails(inClk_DeviceId, inClk_Date, inClk_Time, inClk_Type, inClk_Remarks, inClk_User, "", inClk_Status, Convert.ToString(dt.Rows[0]["Clk_Id"]), "O", this.RecordFromClockdetails, this.strPunchTypeRemarksId);
                             this.strPunchTypeRemarksId = string.Empty;
-                            InsertOutDetails(outSwipe, outDevice, DateTime.Parse(outDate, Culture).ToShortDateString(), outTime, Convert.ToString(inClk_Type), inClk_Remarks, inClk_User, inClk_Status);
+                            InsertOutDetails(outSwipe, outDevice, DateTime.Parse(outDate, Culture).ToShortDateString(), outTime, inClk_Type, inClk_Remarks, inClk_User, inClk_Status);
                         }
                     }
                     else
                     {
-                        InsertUpdateOutDetails(Convert.ToString(inClk_EmpId), Convert.ToString(inClk_DeviceId), DateTime.Parse(Convert.ToString(inClk_Date), Culture).ToShortDateString(), Convert.ToString(inClk_Time), Convert.ToString(inClk_Type), inClk_Remarks, inClk_User, inClk_Status, inDeviceId);
+                        InsertUpdateOutDetails(inClk_EmpId, inClk_DeviceId, DateTime.Parse(inClk_Date, Culture).ToShortDateString(), inClk_Time, inClk_Type, inClk_Remarks, inClk_User, inClk_Status, inDeviceId);
                     }
                 }
             }

@@ -61,11 +61,11 @@ namespace TimecheckCollectRawConsole
             {
                 m_clients = new Dictionary<string, Client>();
                 m_selectedDevice = "";
-                SqlParameter sqlParameter = new SqlParameter("@Type", "A");
-                SqlParameter sqlParameter5 = new SqlParameter("@TerminalID", SqlDbType.BigInt);
+                SqlParameter sqlParameterType = new SqlParameter("@Type", "A");
+                SqlParameter sqlParameterTerminalID = new SqlParameter("@TerminalID", SqlDbType.BigInt);
                 SqlParameter sqlParameterUser = new SqlParameter("@UserGroupName", "SuperAdmin");
 
-                SqlParameter[] parameters = { sqlParameter, sqlParameter5, sqlParameterUser };
+                SqlParameter[] parameters = { sqlParameterType, sqlParameterTerminalID, sqlParameterUser };
                 deviceDs = objDatafunction.GettingDatasetUsingParameter(parameters, "Proc_TA_SelectTerminalDetails");
 
                 foreach (DataRow drIP in deviceDs.Rows)
@@ -172,11 +172,11 @@ namespace TimecheckCollectRawConsole
 
         private string initClient(ref Client client)
         {
-            string SrNo = m_selectedDevice;
+            string deviceAddress = m_selectedDevice;
             string srNo = "";
             bool ssl = false;
 
-            client = new Client(SrNo, srNo, ssl);
+            client = new Client(deviceAddress, srNo, ssl);
             return srNo;
         }
 
@@ -401,7 +401,7 @@ namespace TimecheckCollectRawConsole
                                     break;
                             }
 
-                            InsertRawDataDetails(Convert.ToString(dr[strColCardNo]), Convert.ToString(dr[strColReaderNo]), Convert.ToString(DateTime.Parse(logDate, Culture)), Convert.ToString(logTime), Convert.ToString(readerNo));
+                            InsertRawDataDetails(Convert.ToString(dr[strColCardNo]), Convert.ToString(dr[strColReaderNo]), Convert.ToString(DateTime.Parse(logDate, Culture)), logTime, readerNo);
                         }
                     }
                     catch (Exception ex)
@@ -486,7 +486,7 @@ namespace TimecheckCollectRawConsole
                         if (dr[strColCardNo] != DBNull.Value && dr[strColReaderNo] != DBNull.Value && logDate != string.Empty && logDate != "0" && logTime != string.Empty && logTime != "0")
                         {                   
                             readerNo = Convert.ToString(dr[strColReaderNo]);
-                            InsertRawDataDetails(Convert.ToString(dr[strColCardNo]), Convert.ToString(dr[strColReaderNo]), Convert.ToString(DateTime.Parse(logDate, Culture)), Convert.ToString(logTime), Convert.ToString(readerNo));
+                            InsertRawDataDetails(Convert.ToString(dr[strColCardNo]), Convert.ToString(dr[strColReaderNo]), Convert.ToString(DateTime.Parse(logDate, Culture)), logTime, readerNo);
                         }
                     }
                     catch (Exception ex)

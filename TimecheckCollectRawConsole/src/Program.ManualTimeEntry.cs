@@ -321,7 +321,7 @@ namespace TimecheckCollectRawConsole
                     }
                     catch (Exception ex)
                     {
-                        string strerr = ex.Message.ToString().Replace(",", "");
+                        string strerr = ex.Message.Replace(",", "");
                         WriteErrorToEventLog("CollectRawData", "function : ManualTimeEntry ; SwipeCardNo : " + dr["SwipeCardNo"].ToString() + "; Date : " + gstrClockDate + "; Error : " + ex.ToString());
                         WriteErrorDetailsToDB(Convert.ToString(dr["ManualTimeEntry_Id"]), strerr, "MU");
                     }

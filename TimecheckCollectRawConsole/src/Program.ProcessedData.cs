@@ -27,7 +27,7 @@ namespace TimecheckCollectRawConsole
         /// <param name="inInDeviceId">The in in device identifier.</param>
         public void InsertUpdateOutDetails(string inClk_EmpId, string inClk_DeviceId, string inClk_Date, string inClk_Time, string inType, string inClk_Remarks, string inClk_User, string inClk_Status, string inInDeviceId)
         {
-            DataTable dtblCheckingExp, dtblCheckingExistsOrNotData;
+            DataTable dtblCheckingExp;
 
             DataTable dtblCheckingData = new DataTable();
             string stroutclockdate = string.Empty, stroutclocktime = string.Empty, strindate = string.Empty;
@@ -77,8 +77,8 @@ namespace TimecheckCollectRawConsole
                     }
                     if (strdataInorOut == "Y")
                     {
-                        InsertOutDetails(Convert.ToString(inClk_EmpId), Convert.ToString(inClk_DeviceId),
-                        DateTime.Parse(Convert.ToString(inClk_Date), Culture).ToShortDateString(), Convert.ToString(inClk_Time),
+                        InsertOutDetails(inClk_EmpId, inClk_DeviceId,
+                        DateTime.Parse(inClk_Date, Culture).ToShortDateString(), inClk_Time,
                         strType, inClk_Remarks, inClk_User, inClk_Status);
 
                     }
@@ -199,8 +199,8 @@ namespace TimecheckCollectRawConsole
                 string strClk_Date = string.Empty, strClk_DeviceId = string.Empty, strClk_Time = string.Empty,
                strPermissionFromTime = string.Empty, strType = string.Empty, strCompoffDate = string.Empty, strPermission_ApplyFor = string.Empty, strpermissions = string.Empty;
 
-                System.DateTime intGracetowork_InTime;
-                intGracetowork_InTime = default(System.DateTime);
+                System.DateTime dtmShift_StartTime;
+                dtmShift_StartTime = default(System.DateTime);
 
                 intRestrictedHalfDayCount = CheckForHoliday(DateTime.Parse(inClockDate, Culture));
                 strPunchType = inPunchType;
@@ -212,7 +212,7 @@ namespace TimecheckCollectRawConsole
                 {
                     if (dtblShift.Rows[0]["Shift_StartTime"] != DBNull.Value && Convert.ToString(dtblShift.Rows[0]["Shift_StartTime"]) != string.Empty)
                     {
-                        intGracetowork_InTime = DateTime.Parse(inClockDate + " " +
+                        dtmShift_StartTime = DateTime.Parse(inClockDate + " " +
          Convert.ToString(dtblShift.Rows[0]["Shift_StartTime"]), Culture);
                     }
                 }
@@ -227,7 +227,6 @@ namespace TimecheckCollectRawConsole
                 {
                     if (strType == "I") // IN TIME START HERE
                     {
-                        string strGraceinTime = string.Empty, strAttendance = string.Empty;
                         strFirstHalf_EndTime = string.Empty;
                         
                         strFirstIn = GetFirstIn(inClk_EmpId, inClockDate);                        
@@ -302,7 +301,7 @@ namespace TimecheckCollectRawConsole
                                 if (strSecondHalf_StartTime != string.Empty)
                                 {
 
-                                    string strGraceInTime1 = "00:00";
+                                    string strShift_GraceInTime = "00:00";
 
                                     DateTime dtmCalculateLateIn = default(DateTime);
 
@@ -312,9 +311,9 @@ namespace TimecheckCollectRawConsole
 
                                     if (dtblShift.Rows[0]["Shift_GraceInTime"] != DBNull.Value && Convert.ToString(dtblShift.Rows[0]["Shift_GraceInTime"]) != string.Empty)
                                     {
-                                        strGraceInTime1 = Convert.ToString(dtblShift.Rows[0]["Shift_GraceInTime"]);
+                                        strShift_GraceInTime = Convert.ToString(dtblShift.Rows[0]["Shift_GraceInTime"]);
                                     }
-                                    dtmCalculateLateIn = dtmGracetowork_inTime.Add(DateTime.Parse(strGraceInTime1, Culture).TimeOfDay);
+                                    dtmCalculateLateIn = dtmGracetowork_inTime.Add(DateTime.Parse(strShift_GraceInTime, Culture).TimeOfDay);
                                     if (dtmIN > dtmCalculateLateIn)
                                     {
                                         tsTimeDifference = dtmIN.Subtract(dtmGracetowork_inTime);
@@ -356,7 +355,6 @@ namespace TimecheckCollectRawConsole
                     }
                     else if (strType == "O") // OUT TIME START HERE
                     {
-                        string strGraceoutTime = string.Empty, strAttendance = string.Empty;
                         strSecondHalf_StartTime = string.Empty;                        
                         strLastOut = GetLastOut(inClk_EmpId, inClockDate);
                         
@@ -403,8 +401,8 @@ namespace TimecheckCollectRawConsole
                                 if (strFirstHalf_EndTime != string.Empty)
                                 {
 
-                                    DateTime dtmCalculateEarlyLeaving1 = default(DateTime);
-                                    string strGraceoutTime1 = "00:00";
+                                    DateTime dtmCalculateEarlyLeaving = default(DateTime);
+                                    string strShift_GraceOutTime = "00:00";
 
                                     DateTime dtmEndTime = DateTime.Parse(inClockDate + " " + strFirstHalf_EndTime, Culture);
 
@@ -413,20 +411,20 @@ namespace TimecheckCollectRawConsole
 
                                     //Night shift starts in p.m. and ends on the next day
 
-                                    string strOverNight = intGracetowork_InTime.ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
-                                    string strStarttime = dtmEndTime.ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
+                                    string strStartTime = dtmShift_StartTime.ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
+                                    string strEndTime = dtmEndTime.ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
 
-                                    if (strOverNight.Substring(9, 2) == "PM" && strStarttime.Substring(9, 2) == "AM")
+                                    if (strStartTime.Substring(9, 2) == "PM" && strEndTime.Substring(9, 2) == "AM")
                                     {
                                         dtmEndTime = dtmEndTime.AddDays(1);
                                     }
 
                                     if (dtblShift.Rows[0]["Shift_GraceOutTime"] != DBNull.Value && Convert.ToString(dtblShift.Rows[0]["Shift_GraceOutTime"]) != string.Empty)
                                     {
-                                        strGraceoutTime1 = Convert.ToString(dtblShift.Rows[0]["Shift_GraceOutTime"]);
+                                        strShift_GraceOutTime = Convert.ToString(dtblShift.Rows[0]["Shift_GraceOutTime"]);
                                     }
-                                    dtmCalculateEarlyLeaving1 = dtmEndTime.Subtract(DateTime.Parse(strGraceoutTime1, Culture).TimeOfDay);
-                                    if (dtmOut < dtmCalculateEarlyLeaving1)
+                                    dtmCalculateEarlyLeaving = dtmEndTime.Subtract(DateTime.Parse(strShift_GraceOutTime, Culture).TimeOfDay);
+                                    if (dtmOut < dtmCalculateEarlyLeaving)
                                     {
                                         tsTimeDifference = dtmEndTime.Subtract(dtmOut);
                                         if (Convert.ToString(tsTimeDifference.TotalMinutes).Contains("."))

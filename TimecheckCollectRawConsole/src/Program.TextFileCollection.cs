@@ -671,9 +671,6 @@ namespace TimecheckCollectRawConsole
         private string GetDeviceInfo(string strIPAddress, string strDevID, string strDevPwd, string strPort)
         {
             string retVal;
-            string ip = strIPAddress;
-            string pwd = strDevPwd;
-            string devId = strDevID;
             retVal = @"DeviceInfo( " + // begin device info
          @"dev_id = """ + strDevID + @""" " + // device's ID, used to identify device
          @"dev_type = ""HW_HDCP"" " + // device type
@@ -684,7 +681,7 @@ namespace TimecheckCollectRawConsole
                                               // To Get Port Number
             int portNo = -1;
 
-            if (!int.TryParse(Convert.ToString(System.Configuration.ConfigurationSettings.AppSettings["Hanvon_Dev_Port"]), out portNo))
+            if (!int.TryParse(ConfigurationManager.AppSettings["Hanvon_Dev_Port"], out portNo))
                 portNo = -1;
             if (portNo != -1)
             {

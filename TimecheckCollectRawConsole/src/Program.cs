@@ -135,13 +135,13 @@ namespace TimecheckCollectRawConsole
                                                     RecordFromClockdetails = 1;
                                                     bolDuplicateEntryExists = ReplaceAndInsert(Convert.ToString(dr["Clk_CardId"]), Convert.ToString(dr["Clk_DeviceId"]), DateTime.Parse(Convert.ToString(dr["Clk_Date"]), Culture).ToShortDateString(), DateTime.Parse(Convert.ToString(dr["Clk_Time"]), Culture).ToLongTimeString(), Convert.ToString(dr["Clk_Type"]), string.Empty, string.Empty, strClk_Status, Convert.ToInt64(dr["Clk_Id"]));
 
-                                                    if (Convert.ToString(strPunchType) == "Break In" || Convert.ToString(strPunchType) == "Break Out")
+                                                    if (strPunchType == "Break In" || strPunchType == "Break Out")
                                                     {
                                                         MappingPunches(Convert.ToString(dr["Clk_CardId"])
                                                                             , Convert.ToString(dr["Clk_DeviceId"])
                                                                             , DateTime.Parse(Convert.ToString(dr["Clk_Date"]), Culture).ToShortDateString()
                                                                             , DateTime.Parse(Convert.ToString(dr["Clk_Time"]), Culture).ToLongTimeString()
-                                                                            , Convert.ToString(strPunchType)
+                                                                            , strPunchType
                                                                             , gstrClockDate);
                                                     }
 
@@ -299,7 +299,7 @@ namespace TimecheckCollectRawConsole
                     }
                     catch (Exception objex)
                     {
-                        string strTempError = (objex.Message.ToString()).Replace(",", "");
+                        string strTempError = objex.Message.Replace(",", "");
 
                         WriteErrorToEventLog("CollectRawData", "ClockDetails() ; SwipeCardNo : " + dr["Clk_CardId"].ToString() + "; DeviceID : " + dr["Clk_DeviceId"].ToString() + "; Date : " + dr["Clk_Date"].ToString() + "; Time : " + dr["Clk_Time"].ToString() + "; Type : " + dr["Clk_Type"].ToString() + "; Error : " + objex.ToString());
                         WriteErrorDetailsToDB(Convert.ToString(dr["Clk_Id"]), strTempError, "C");
