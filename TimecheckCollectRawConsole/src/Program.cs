@@ -642,18 +642,18 @@ namespace TimecheckCollectRawConsole
         /// <returns></returns>
         public int GetCompanyId(string inClk_EmpId, string inClk_Date)
         {
-            int intLevelId = 0;
+            int intCompanyId = 0;
             try
             {
                 GetLevelId(inClk_EmpId, inClk_Date);
-                intLevelId = GetCompanyId(int.Parse(gstrCompanyId));
+                intCompanyId = GetCompanyId(int.Parse(gstrCompanyId));
             }
             catch (Exception ex)
             {
                 WriteErrorToEventLog("CollectRawData", "function : GetCompanyId ; SwipeCardNo : " + inClk_EmpId + "; Date : " + inClk_Date + "; Error : " + ex.ToString());
             }
 
-            return (intLevelId);
+            return (intCompanyId);
         }
         #endregion
 
